@@ -1,0 +1,160 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Web;
+using System.Web.UI;
+
+public partial class management_frm_ImportEPI : System.Web.UI.Page
+{
+    FileInfo FIICXCSV;
+    public string[] InputName = new string[20];
+    public string[] InputType = new string[20];
+    public string[] InputValue = new string[20];
+    public string[] InputName1 = new string[20];
+    public string[] InputType1 = new string[20];
+    public string[] InputValue1 = new string[20];
+    DataTable dt1 = new DataTable();
+    string FilePath = "";
+    DBEngine oDBEngine = new DBEngine(string.Empty);
+    static string path = string.Empty;
+    static string path1 = string.Empty;
+    static string FileName = string.Empty;
+    static string s = string.Empty;
+    static string time = string.Empty;
+    static string cannotParse = string.Empty;
+
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            string path = HttpContext.Current.Request.Url.ToString();
+            oDBEngine.Call_CheckPageaccessebility(path);
+        }
+    }
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (HttpContext.Current.Session["userid"] == null)
+        {
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+        }
+        Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>height();</script>");
+
+        trYesNo.Visible = false;
+        if (!IsPostBack)
+        {
+            if (HttpContext.Current.Session["usersegid"] == null || HttpContext.Current.Session["LastCompany"].ToString().Trim() == "")
+            {
+                Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>parent.URL();</script>");
+            }
+        }
+    }
+
+    protected void BtnSave_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            if (MarketStatsSelectFile.FileContent.Length != 0)
+            {
+                path = string.Empty;
+                path1 = string.Empty;
+                FileName = string.Empty;
+                s = string.Empty;
+                time = string.Empty;
+                cannotParse = string.Empty;
+                TransctionDescription oTransctionDescription = new TransctionDescription();
+
+                FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
+                FileName = System.IO.Path.GetFileName(FilePath);
+                hdfname.Value = FileName;
+                string AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                MarketStatsSelectFile.PostedFile.SaveAs(AttachmntSavePath);
+                FileInfo FIM = new System.IO.FileInfo(AttachmntSavePath);
+                path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+                FIICXCSV = new System.IO.FileInfo(AttachmntSavePath);
+                System.IO.File.Copy(AttachmntSavePath, path, true);
+                ClearArray();
+                DBEngine dbengine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+                InputName[0] = "COMPANY_ID";
+                InputName[1] = "SegmentId";
+                InputName[2] = "ModifyUser";
+                InputName[3] = "FilePath";
+                InputType[0] = "V";
+                InputType[1] = "I";
+                InputType[2] = "I";
+                InputType[3] = "V";                
+                InputValue[0] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
+                InputValue[1] = HttpContext.Current.Session["usersegid"].ToString().Trim();
+                InputValue[2] = Session["userid"].ToString();
+                InputValue[3] = path.ToString().Trim();                
+                SQLProcedures.SelectProcedureArr("[Import_NSECM_EPI]", InputName, InputType, InputValue);
+                if (System.IO.File.Exists(AttachmntSavePath))
+                {
+                    System.IO.File.Delete(AttachmntSavePath);
+                }
+                if (System.IO.File.Exists(path))
+                {
+                    System.IO.File.Delete(path);
+                }
+                this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('File Imported Successfully!');</script>");
+            }
+            else
+            {
+                this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
+            }
+        }
+        catch (Exception ex)
+        {
+        }
+    }
+
+    public void ClearArray()
+    {
+        System.Array.Clear(InputName, 0, InputName.Length - 1);
+        System.Array.Clear(InputType, 0, InputType.Length - 1);
+        System.Array.Clear(InputValue, 0, InputValue.Length - 1);
+    }
+    protected void btnYes_Click(object sender, EventArgs e)
+    {
+        FileName = System.IO.Path.GetFileName(hdfname.Value);
+        string filepath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+        if (System.IO.File.Exists(filepath))
+        {
+            System.IO.File.Delete(filepath);
+            path = string.Empty;
+            path1 = string.Empty;
+            FileName = string.Empty;
+            s = string.Empty;
+            time = string.Empty;
+            cannotParse = string.Empty;
+            TransctionDescription oTransctionDescription = new TransctionDescription();
+            FileName = System.IO.Path.GetFileName(hdfname.Value);
+            string AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+            MarketStatsSelectFile.PostedFile.SaveAs(AttachmntSavePath);
+            FileInfo FIM = new System.IO.FileInfo(AttachmntSavePath);
+            path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            FIICXCSV = new System.IO.FileInfo(AttachmntSavePath);
+            System.IO.File.Copy(AttachmntSavePath, path, true);
+            ClearArray();
+            DBEngine dbengine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+            InputName[0] = "COMPANY_ID";
+            InputName[1] = "SegmentId";
+            InputName[2] = "ModifyUser";
+            InputName[3] = "FilePath";
+            InputType[0] = "V";
+            InputType[1] = "I";
+            InputType[2] = "I";
+            InputType[3] = "V";
+            InputValue[0] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
+            InputValue[1] = HttpContext.Current.Session["usersegid"].ToString().Trim();
+            InputValue[2] = Session["userid"].ToString();
+            InputValue[3] = path.ToString().Trim();
+            SQLProcedures.SelectProcedureArr("[Import_NSECM_EPI]", InputName, InputType, InputValue);
+            trYesNo.Visible = false;
+            this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
+        }
+    }
+    protected void btnNo_Click(object sender, EventArgs e)
+    {
+        trYesNo.Visible = false;
+    }
+}
