@@ -23,6 +23,14 @@ namespace BackOffice.Tests
             http = new HttpClient(handler) { BaseAddress = new Uri(Site), Timeout = TimeSpan.FromMinutes(3) };
         }
 
+        /// <summary>Signs in through Login.aspx (the seeded administrator unless told otherwise).</summary>
+        public PageClient SignIn(string user = "admin", string password = "admin")
+        {
+            Get("Login.aspx");
+            PostBack(new Dictionary<string, string> { { "txtUserName", user }, { "txtPassword", password } }, button: "btnLogin");
+            return this;
+        }
+
         public string Get(string path)
         {
             return Send(new HttpRequestMessage(HttpMethod.Get, path));

@@ -24,7 +24,7 @@ public partial class Management_DutyRatesMaster_Int : System.Web.UI.Page, System
 
     #region Page Events and Events
 
-    protected void Page_preinit(object sender, EventArgs e)
+    protected void Page_PreInit(object sender, EventArgs e)
     {
         string[] PageAccessRights = new string[] { "null" };
         OGM = new GenericMethod();

@@ -1,0 +1,4 @@
+/// <summary>frm_ImportEPI creates one and calls nothing on it.</summary>
+public class TransctionDescription
+{
+}
