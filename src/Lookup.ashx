@@ -1,0 +1,61 @@
+<%@ WebHandler Language="C#" Class="Lookup" %>
+// Answers the type-ahead look-ups of js/lookup.js: one "id|text" line for each match of the typed text.
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+using System.Web;
+using System.Web.SessionState;
+
+public class Lookup : IHttpHandler, IRequiresSessionState
+{
+    public bool IsReusable
+    {
+        get { return false; }
+    }
+
+    public void ProcessRequest(HttpContext context)
+    {
+        context.Response.ContentType = "text/plain";
+        if (context.Session["userid"] == null)
+        {
+            context.Response.StatusCode = 403;
+            return;
+        }
+        string sQuery;
+        switch (context.Request.QueryString["kind"])
+        {
+            case "SearchForTradeRegister":
+                sQuery = "select top 20 cnt_internalId, isnull(cnt_firstName,'') + ' ' + isnull(cnt_lastName,'') + ' [' + isnull(cnt_ucc,'') + ']' "
+                    + "from tbl_master_contact where cnt_internalId like 'CL%' and (cnt_firstName like @q or cnt_lastName like @q or cnt_ucc like @q) order by cnt_firstName";
+                break;
+            case "GroupHrchyCH":
+                sQuery = "select top 20 gpm_code, gpm_description + ' [' + gpm_code + ']' from tbl_master_groupmaster "
+                    + "where gpm_description like @q or gpm_code like @q order by gpm_description";
+                break;
+            case "GetAllGroup":
+                sQuery = "select top 20 cnt_internalId, isnull(cnt_firstName,'') + ' ' + isnull(cnt_lastName,'') from tbl_master_contact "
+                    + "where cnt_contactType = @type and (cnt_firstName like @q or cnt_lastName like @q) order by cnt_firstName";
+                break;
+            case "GenericAjaxList":
+                // the page hands in the query (GenericMethod.GetSettlementsAQuery); its columns are Id and Name
+                sQuery = "select top 20 Id, Name from (" + context.Request.QueryString["query"] + ") as list where Name like @q";
+                break;
+            default:
+                context.Response.StatusCode = 400;
+                return;
+        }
+        DataTable dt = new DataTable();
+        using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
+        {
+            SqlCommand cmd = new SqlCommand(sQuery, con);
+            cmd.Parameters.AddWithValue("@q", "%" + (context.Request.QueryString["q"] ?? "") + "%");
+            cmd.Parameters.AddWithValue("@type", context.Request.QueryString["type"] ?? "");
+            new SqlDataAdapter(cmd).Fill(dt);
+        }
+        foreach (DataRow row in dt.Rows)
+        {
+            context.Response.Write(row[0].ToString().Trim() + "|" + row[1].ToString().Trim() + "\n");
+        }
+    }
+}
