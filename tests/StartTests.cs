@@ -35,6 +35,7 @@ namespace BackOffice.Tests
         public void S3_PageWithoutRightIsRefused()
         {
             Db.Execute("delete from tbl_master_user where user_id = 901");
+            Db.Execute("delete from tbl_trans_access where acc_userid = 901");
             Db.Execute("insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) "
                 + "values (901, 'No Rights', 'norights', 'pw901', 1, 'COR0000001', 18)");
             Db.Execute("insert into tbl_trans_access (acc_userid, acc_menuid) select 901, mnu_id from tbl_trans_menu where mnu_menulink = 'management/frm_legendpopup.aspx'");
