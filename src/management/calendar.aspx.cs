@@ -371,9 +371,9 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             {
                 ddltype.Value = "Normal Auction [D]";
             }
-            else if (strDetails[0, 0].ToString().Trim() == "User Defined Normal")
+            else if (strDetails[0, 0].ToString().Trim() == "User-Defined Normal")
             {
-                ddltype.Value = "User Defined Normal[9]";
+                ddltype.Value = "User-Defined Normal [9]";
             }
             else if (strDetails[0, 0].ToString().Trim() == "User-Defined T2T")
             {
@@ -468,7 +468,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             }
             else
             {
-                ddltype.Value = "Others";
+                ddltype.Value = "Others [O]";
             }
         }
         #endregion
