@@ -401,7 +401,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     cmdCheck.Parameters.AddWithValue("@CompanyID", Session["LastCompany"].ToString());
                     cmdCheck.Parameters.AddWithValue("@GroupCode", txtGroup_hidden.Text.ToString());
                     cmdCheck.Parameters.AddWithValue("@ProductType", ddlProductType.SelectedValue.ToString());
-                    cmdCheck.Parameters.AddWithValue("@ExchangeID", TxtExchange_hidden.Text.Trim().ToString());
+                    cmdCheck.Parameters.AddWithValue("@ExchangeID", TxtExchange_hidden.Text.Trim() != "" ? TxtExchange_hidden.Text.Trim() : "0");
                     cmdCheck.Parameters.AddWithValue("@TradeType", DdlTradeType.SelectedValue.ToString());
                     cmdCheck.Parameters.AddWithValue("@TranType", ddlTransactionType.SelectedValue.ToString());
                     cmdCheck.Parameters.AddWithValue("@ProductId", Productid);
