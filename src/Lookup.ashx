@@ -30,8 +30,9 @@ public class Lookup : IHttpHandler, IRequiresSessionState
                     + "from tbl_master_contact where cnt_internalId like 'CL%' and (cnt_firstName like @q or cnt_lastName like @q or cnt_ucc like @q) order by cnt_firstName";
                 break;
             case "GroupHrchyCH":
-                sQuery = "select top 20 gpm_code, gpm_description + ' [' + gpm_code + ']' from tbl_master_groupmaster "
-                    + "where gpm_description like @q or gpm_code like @q order by gpm_description";
+                // the charge groups (type 2) that ClearingTax reads back from Master_ChargeGroup
+                sQuery = "select top 20 ChargeGroup_Code, isnull(ChargeGroup_Name,'') + '[' + ChargeGroup_Code + ']' from Master_ChargeGroup "
+                    + "where ChargeGroup_Type = '2' and (ChargeGroup_Name like @q or ChargeGroup_Code like @q) order by ChargeGroup_Name";
                 break;
             case "GetAllGroup":
                 sQuery = "select top 20 cnt_internalId, isnull(cnt_firstName,'') + ' ' + isnull(cnt_lastName,'') from tbl_master_contact "
