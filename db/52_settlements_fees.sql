@@ -39,14 +39,12 @@ begin
     returning Settlements_ID into rt;
 end $$;
 
--- Charge groups (type 2: clearing charges), accounts and the clearing-fee set-ups.
+-- Charge groups (type 2: clearing charges), sub-accounts and the clearing-fee set-ups (main accounts: 55_payout.sql).
 create table Master_ChargeGroup (
     ChargeGroup_Code varchar(20) primary key,
     ChargeGroup_Name varchar(100),
     ChargeGroup_Type varchar(2)
 );
-create table if not exists Master_MainAccount (MainAccount_AccountCode varchar(20) primary key);
-alter table Master_MainAccount add column if not exists MainAccount_Name varchar(100);
 create table Master_SubAccount (
     SubAccount_Code varchar(20) primary key,
     SubAccount_Name varchar(100)
