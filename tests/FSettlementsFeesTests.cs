@@ -33,15 +33,6 @@ namespace BackOffice.Tests
             return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
         }
 
-        static PageClient FoUser()
-        {
-            Db.Execute("delete from tbl_trans_access where acc_userid = 907; delete from tbl_master_user where user_id = 907");
-            Db.Execute("insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) "
-                + "values (907, 'F&O desk', 'fodesk', 'pw907', 1, 'COR0000001', 9)");
-            Db.Execute("insert into tbl_trans_access (acc_userid, acc_menuid) select 907, mnu_id from tbl_trans_menu");
-            return new PageClient().SignIn("fodesk", "pw907");
-        }
-
         #region C1 settlements
 
         [Fact]
@@ -80,7 +71,11 @@ namespace BackOffice.Tests
         {
             Db.Execute("delete from Master_Settlements where Settlements_FinYear = '2031-2032'; delete from Master_FinYear where FinYear_Code = '2031-2032'");
             Db.Execute("insert into Master_FinYear values ('2031-2032', '2031-04-01', '2032-03-31')");
-            var page = FoUser();
+            Db.Execute("delete from tbl_trans_access where acc_userid = 907; delete from tbl_master_user where user_id = 907");
+            Db.Execute("insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) "
+                + "values (907, 'F&O desk', 'fodesk', 'pw907', 1, 'COR0000001', 9)");
+            Db.Execute("insert into tbl_trans_access (acc_userid, acc_menuid) select 907, mnu_id from tbl_trans_menu");
+            var page = new PageClient().SignIn("fodesk", "pw907");
             page.Get("management/calendar.aspx?id=ADD/9");
             page.PostBack(Form(page.Html, "cmbFinYear", "2031-2032"), button: "btnSub");
             Assert.Equal(1L, Db.Scalar("select count(*) from Master_Settlements where Settlements_FinYear = '2031-2032' and Settlements_ExchangeSegmentID = 2 "
