@@ -19,9 +19,10 @@ values ('2026-2027', '2026-04-01', '2027-03-31 23:59:59');
 
 insert into Master_Settlements (Settlements_ExchangeSegmentID, Settlements_FinYear, Settlements_Type, Settlements_Number,
     Settlements_TypeSuffix, Settlements_StartDateTime, Settlements_EndDateTime, Settlements_FundsPayin,
-    Settlements_FundsPayout, Settlements_DeliveryPayin, Settlements_DeliveryPayout, Settlements_IsLocked)
-values (4, '2026-2027', 'Rolling', '2026240', 'D', '2026-12-01', '2026-12-01', '2026-12-02', '2026-12-02',
-        '2026-12-02', '2026-12-02', 'N');
+    Settlements_FundsPayout, Settlements_DeliveryPayin, Settlements_DeliveryPayout, Settlements_CustConfirmDate,
+    Settlements_IsLocked)
+values (4, '2026-2027', 'Normal Rolling Auction', '2026240', 'D', '2026-12-01', '2026-12-01', '2026-12-02', '2026-12-02',
+        '2026-12-02', '2026-12-02', '2026-12-01', 'N');
 
 insert into tbl_master_branch (branch_id, branch_description, branch_parentId, branch_code) values (1, 'Head Office', 0, 'HO');
 
