@@ -761,7 +761,7 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
             ExportPath = TempPath + ExportPathAttach;
             String[,] cnt_id = oDBEngine.GetFieldValue("tbl_master_user", "user_contactid ", "user_id='" + Convert.ToString(Session["userid"]).Trim() + "'", 1);
             String[,] email = oDBEngine.GetFieldValue("tbl_master_email", "eml_email,eml_cntId ", "isnull(eml_status,'Y')<>'N' and eml_cntId='" + SqlText(Convert.ToString(HiddenField_emmail.Value)) + "'", 2);
-            if (email[0, 0] != "")
+            if (email[0, 0] != "" && email[0, 0] != "n")
             {
 
                 String[,] userName = oDBEngine.GetFieldValue("tbl_master_Contact", "Ltrim(Rtrim(isnull(cnt_firstName,'')))+' '+Ltrim(Rtrim(isnull(cnt_middleName,'')))+' '+ Ltrim(Rtrim(isnull(cnt_lastName,''))) ", "Cnt_InternalID='" + Convert.ToString(cnt_id[0, 0]) + "'", 1);
@@ -953,7 +953,7 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
                 }
 
                 crystalReport.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, PDFPath);
-                GenericEmail oGenericEmail = new GenericEmail();
+                GenericEmail oGenericEmail = genericEmail;
                 fileName = FileName.Split('.')[0];
                 oGenericMethod.ZipFiles("..\\Documents\\TempPdfLocation\\ZipFile\\", fileName, fileName, false, "pdf");
                 zipfilName = "Documents\\TempPdfLocation\\" + fileName + ".zip";
