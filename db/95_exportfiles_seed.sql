@@ -1,0 +1,23 @@
+-- Rows to try the export files pages with: two clients in a group; an NSE F&O user (xts / xts) whose company holds
+-- their open F&O positions (E1, E2); a short delivery in the seeded BSE settlement, delivery pay-out 2026-12-02 (E3).
+insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_ucc, cnt_branchId)
+values ('CLX0000001', 'Ravi', 'Kumar', 'RK001', 1), ('CLX0000002', 'Sita', 'Devi', 'SD002', 1);
+insert into tbl_master_groupmaster (gpm_code, gpm_description, gpm_Type) values ('FAM1', 'Kumar family', 'Family');
+insert into tbl_trans_group (grp_contactId, grp_groupMaster)
+select c, gpm_id from tbl_master_groupmaster, unnest(array['CLX0000001', 'CLX0000002']) c where gpm_code = 'FAM1';
+
+insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement)
+values (56, 'F&O Desk', 'xts', 'xts', 1, 'COR0000001', 9);
+insert into tbl_trans_access (acc_userid, acc_menuid) select 56, mnu_id from tbl_trans_menu;
+
+insert into Trans_XTSPositions (XTSPositions_CompanyID, XTSPositions_Segment, XTSPositions_CustomerID, XTSPositions_Date,
+    XTSPositions_Instrument, XTSPositions_Symbol, XTSPositions_ExpiryDate, XTSPositions_StrikePrice, XTSPositions_OptionType,
+    XTSPositions_Quantity, XTSPositions_Price)
+values ('COR0000001', 3, 'CLX0000001', '2026-12-14', 'FUTIDX', 'NIFTY', '2026-12-31', 0, 'XX', 75, 24000),
+       ('COR0000001', 3, 'CLX0000001', '2026-12-15', 'OPTIDX', 'NIFTY', '2026-12-31', 24500, 'CE', -75, 120),
+       ('COR0000001', 3, 'CLX0000002', '2026-12-15', 'FUTSTK', 'RELIANCE', '2027-01-28', 0, 'XX', 500, 1300);
+
+insert into Trans_ClientDeliveries (ClientDeliveries_CompanyID, ClientDeliveries_Segment, ClientDeliveries_SettlementID,
+    ClientDeliveries_CustomerID, ClientDeliveries_ISIN, ClientDeliveries_Quantity, ClientDeliveries_Received)
+select 'COR0000001', 1, Settlements_ID, 'CLX0000002', 'INE002A01018', 100, 40 from Master_Settlements
+where Settlements_Number = '2026240' and Settlements_TypeSuffix = 'D';
