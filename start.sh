@@ -9,7 +9,7 @@ run=$root/run
 site_port=${SITE_PORT:-8080} fastcgi_port=${FASTCGI_PORT:-9000} sql_port=${SQL_PORT:-1433} db=${BACKOFFICE_DB:-backoffice}
 "$root/stop.sh"
 dotnet build "$root/BackOffice.sln" -nologo -v q
-mkdir -p "$run" /tmp/backoffice/sqlfiles /tmp/backoffice/mail "$root/src/ExportFiles/Upload"
+mkdir -p "$run" /tmp/backoffice/sqlfiles /tmp/backoffice/mail "$root/src/ExportFiles/Upload" "$root/src/Documents/NSDLOfflineClientXML"
 chmod 777 /tmp/backoffice /tmp/backoffice/sqlfiles /tmp/backoffice/mail
 
 # PostgreSQL

@@ -1,5 +1,6 @@
--- Rows to try the export files pages with: two clients in a group; an NSE F&O user (xts / xts) whose company holds
--- their open F&O positions (E1, E2); a short delivery in the seeded BSE settlement, delivery pay-out 2026-12-02 (E3).
+-- Rows to try the export files and client records pages with: two clients in a group; an NSE F&O user (xts / xts) whose
+-- company holds their open F&O positions (E1, E2); a short delivery in the seeded BSE settlement, delivery pay-out
+-- 2026-12-02 (E3); stocks pledged by one of the clients (R4).
 insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_ucc, cnt_branchId)
 values ('CLX0000001', 'Ravi', 'Kumar', 'RK001', 1), ('CLX0000002', 'Sita', 'Devi', 'SD002', 1);
 insert into tbl_master_groupmaster (gpm_code, gpm_description, gpm_Type) values ('FAM1', 'Kumar family', 'Family');
@@ -21,3 +22,10 @@ insert into Trans_ClientDeliveries (ClientDeliveries_CompanyID, ClientDeliveries
     ClientDeliveries_CustomerID, ClientDeliveries_ISIN, ClientDeliveries_Quantity, ClientDeliveries_Received)
 select 'COR0000001', 1, Settlements_ID, 'CLX0000002', 'INE002A01018', 100, 40 from Master_Settlements
 where Settlements_Number = '2026240' and Settlements_TypeSuffix = 'D';
+
+with m as (insert into Master_Products (Products_Name, Products_ShortName)
+    values ('Reliance Industries Ltd', 'RELIANCE'), ('Infosys Ltd', 'INFY') returning Products_ID, Products_ShortName)
+insert into Trans_PledgedStocks (PledgedStocks_CompanyID, PledgedStocks_SegmentID, PledgedStocks_CustomerID, PledgedStocks_ProductID,
+    PledgedStocks_PurchaseDate, PledgedStocks_Quantity, PledgedStocks_PledgeDate, PledgedStocks_Pledgee)
+select 'COR0000001', 2, 'CLX0000001', Products_ID, '2026-05-04', q, '2026-06-01', 'Demo Bank Ltd'
+from m join (values ('RELIANCE', 100), ('INFY', 40)) v(s, q) on Products_ShortName = s;

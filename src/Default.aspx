@@ -44,6 +44,7 @@
     <h4>Client records</h4>
     <ul>
         <li><a href="management/PledgeEntry.aspx">Pledged stocks</a></li>
+        <li><a href="OfflineClientDraft.aspx">New offline client draft (second holder, nominee)</a></li>
         <li><form action="management/frmNsdlClients_JointHolders.aspx" method="get">
             NSDL joint holders of account <input name="Id" /> <input type="submit" value="Show" /></form></li>
     </ul>

@@ -209,14 +209,14 @@ public partial class management_OfflineClient_Nominee : System.Web.UI.Page
                 EditClientDataSet.ReadXml(Server.MapPath(OfflineClient_XMLPATH));
                 EditClient = EditClientDataSet.Tables["NsdlOfflineAccountNew"];
 
-                NomineeGaurdianIndicator.SelectedIndex = NomineeGaurdianIndicator.Items.IndexOf(NomineeGaurdianIndicator.Items.FindByValue(NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_NomineeGaurdianIndicator"].ToString()));
-                NomineeGaurdianName.Text = NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_NomineeGaurdianName"].ToString();
-                NomineeMinorIndicator.SelectedIndex = NomineeMinorIndicator.Items.IndexOf(NomineeMinorIndicator.Items.FindByValue(NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_NomineeMinorIndicator"].ToString()));
-                MinorNomineeGaurdianName.Text = NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_MinorNomineeGaurdianName"].ToString();
-                DOBMinor.Date = Convert.ToDateTime(NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_DOBMinor"]);
-                DOBMinorNominee.Date = Convert.ToDateTime(NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_DOBMinorNominee"]);
-                NomGaurdAddPresent.SelectedIndex = NomGaurdAddPresent.Items.IndexOf(NomGaurdAddPresent.Items.FindByValue(NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_NomGaurdAddPresent"].ToString()));
-                MinorNomGaurdAddPresent.SelectedIndex = MinorNomGaurdAddPresent.Items.IndexOf(MinorNomGaurdAddPresent.Items.FindByValue(NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_MinorNomGaurdAddPresent"].ToString()));
+                NomineeGaurdianIndicator.SelectedIndex = NomineeGaurdianIndicator.Items.IndexOf(NomineeGaurdianIndicator.Items.FindByValue(EditClient.Rows[0]["NsdlOfflineAccount_NomineeGaurdianIndicator"].ToString()));
+                NomineeGaurdianName.Text = EditClient.Rows[0]["NsdlOfflineAccount_NomineeGaurdianName"].ToString();
+                NomineeMinorIndicator.SelectedIndex = NomineeMinorIndicator.Items.IndexOf(NomineeMinorIndicator.Items.FindByValue(EditClient.Rows[0]["NsdlOfflineAccount_NomineeMinorIndicator"].ToString()));
+                MinorNomineeGaurdianName.Text = EditClient.Rows[0]["NsdlOfflineAccount_MinorNomineeGaurdianName"].ToString();
+                DOBMinor.Date = Convert.ToDateTime(EditClient.Rows[0]["NsdlOfflineAccount_DOBMinor"]);
+                DOBMinorNominee.Date = Convert.ToDateTime(EditClient.Rows[0]["NsdlOfflineAccount_DOBMinorNominee"]);
+                NomGaurdAddPresent.SelectedIndex = NomGaurdAddPresent.Items.IndexOf(NomGaurdAddPresent.Items.FindByValue(EditClient.Rows[0]["NsdlOfflineAccount_NomGaurdAddPresent"].ToString()));
+                MinorNomGaurdAddPresent.SelectedIndex = MinorNomGaurdAddPresent.Items.IndexOf(MinorNomGaurdAddPresent.Items.FindByValue(EditClient.Rows[0]["NsdlOfflineAccount_MinorNomGaurdAddPresent"].ToString()));
 
             }
 
