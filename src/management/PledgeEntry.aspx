@@ -1,4 +1,5 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeFile="PledgeEntry.aspx.cs" Inherits="management_PledgeEntry" %>
+<%@ Register TagPrefix="bo" Namespace="BackOffice.WebControls" %>
 <html>
 <head runat="server">
     <title>Pledged Stocks</title>
@@ -18,7 +19,7 @@
             <asp:TextBox ID="txtClient_hidden" runat="server" style="display:none" />
             <asp:Button ID="BtnScreen" runat="server" Text="Show" OnClick="BtnScreen_Click" />
             <asp:Button ID="BtnExcel" runat="server" Text="Export to Excel" OnClick="BtnExcel_Click" /></p>
-        <asp:GridView ID="GrdPledgedStocks" runat="server" AutoGenerateColumns="false" OnRowCommand="GrdPledgedStocks_RowCommand"
+        <bo:KeyCommandGridView ID="GrdPledgedStocks" runat="server" AutoGenerateColumns="false" OnRowCommand="GrdPledgedStocks_RowCommand"
             OnRowEditing="GrdPledgedStocks_RowEditing" OnRowDeleting="GrdPledgedStocks_RowDeleting">
             <Columns>
                 <asp:BoundField DataField="SegmentName" HeaderText="Segment" />
@@ -36,7 +37,7 @@
                     </ItemTemplate>
                 </asp:TemplateField>
             </Columns>
-        </asp:GridView>
+        </bo:KeyCommandGridView>
     </form>
 </body>
 </html>
