@@ -26,15 +26,18 @@ namespace BackOffice.Tests
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ1000001', 'Ravi', 'JRK01', 1) on conflict do nothing");
             Db.Execute("delete from Trans_XTSPositions where XTSPositions_CustomerID = 'CLJ1000001'");
+            Db.Execute("delete from Trans_Exportfiles where Exportfiles_CreateUser = 1107 and ExportFiles_Type = 'XTS Position csv'");
             Position("CLJ1000001", "2026-11-02", "FUTIDX", "NIFTY", 75, 24000);
             Position("CLJ1000001", "2026-11-03", "FUTIDX", "NIFTY", -25, 24100);
             var page = SignInFo();
             page.Get("Reports/PositionFileXTS.aspx");
-            page.PostBack(new Dictionary<string, string> { { "__CALLBACKID", "__Page" }, { "__CALLBACKPARAM", "Clients~CLJ1000001;Ravi [JRK01]" } });
+            page.PostBack(new Dictionary<string, string> { { "c", "rdbClientSel" }, { "g", "rdddlgrouptypeAll" }, { "b", "rdbranchAll" },
+                { "__CALLBACKID", "__Page" }, { "__CALLBACKPARAM", "Clients~CLJ1000001;Ravi [JRK01]" } });
             Assert.Contains("Clients~'CLJ1000001'", page.Html);
 
             page.Get("Reports/PositionFileXTS.aspx");
-            page.PostBack(new Dictionary<string, string> { { "dtDate", "18-12-2026" }, { "c", "rdbClientSel" }, { "HiddenField_Client", "'CLJ1000001'" } }, button: "btnGenerate");
+            page.PostBack(new Dictionary<string, string> { { "dtDate", "18-12-2026" }, { "c", "rdbClientSel" }, { "g", "rdddlgrouptypeAll" },
+                { "b", "rdbranchAll" }, { "HiddenField_Client", "'CLJ1000001'" } }, button: "btnGenerate");
             Assert.Contains("XTS_POSITION_18122026_", page.Response.Content.Headers.ContentDisposition.ToString());
             Assert.StartsWith("JRK01|NSEFO|FUTIDX|NIFTY|28Jan2027|", page.Html);
             Assert.Contains("|XX|50|23950", page.Html);
@@ -51,7 +54,7 @@ namespace BackOffice.Tests
             var page = SignInFo();
             page.Get("Reports/PositionFileXTS.aspx");
             page.PostBack(new Dictionary<string, string> { { "dtDate", "18-12-2026" }, { "c", "rdbClientALL" }, { "ddlGroup", "1" }, { "g", "rdddlgrouptypeSel" },
-                { "HiddenField_Group", group.ToString() } }, button: "btnGenerate");
+                { "b", "rdbranchAll" }, { "HiddenField_Group", group.ToString() } }, button: "btnGenerate");
             Assert.Contains("NORECORD(1);", page.Html);
         }
 
@@ -60,6 +63,7 @@ namespace BackOffice.Tests
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ2000001', 'Anil', 'JAN01', 1) on conflict do nothing");
             Db.Execute("delete from Trans_XTSPositions where XTSPositions_CustomerID = 'CLJ2000001'");
+            Db.Execute("delete from Trans_Exportfiles where Exportfiles_CreateUser = 1107 and ExportFiles_Type = 'CUSTOMFILES'");
             Position("CLJ2000001", "2026-10-05", "FUTSTK", "TCS", 175, 4000);
             Position("CLJ2000001", "2026-10-06", "FUTSTK", "TCS", 175, 4020);
             var page = SignInFo();
@@ -83,6 +87,8 @@ namespace BackOffice.Tests
         public void E3_ShortageFileIsBuiltDownloadedAndCanceled()
         {
             Db.Execute("delete from Trans_Exportfiles where ExportFiles_Type = 'ShortageReporting' and ExportFiles_Name like '%15062026%'");
+            Db.Execute("delete from Trans_ClientDeliveries where ClientDeliveries_CustomerID = 'CLJ3000001'");
+            Db.Execute("delete from Master_Settlements where Settlements_Number = '2026J01'");
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ3000001', 'Meena', 'JME01', 1) on conflict do nothing");
             var settlement = Db.Scalar("insert into Master_Settlements (Settlements_ExchangeSegmentID, Settlements_FinYear, Settlements_Number, Settlements_TypeSuffix, "
                 + "Settlements_DeliveryPayout) values (4, '2026-2027', '2026J01', 'N', '2026-06-15') returning Settlements_ID");
@@ -92,9 +98,9 @@ namespace BackOffice.Tests
             var page = new PageClient().SignIn();
             page.Get("management/ShortageReportingToNSE.aspx");
             page.PostBack(new Dictionary<string, string> { { "DtPayOut", "14-06-2026" } }, "gridBatch", "CB:ExportFetch~");
-            Assert.DoesNotContain("ClickBtn", page.Html);
+            Assert.DoesNotContain("\"cpBatchData\":\"ClickBtn\"", page.Html);
             page.PostBack(new Dictionary<string, string> { { "DtPayOut", "15-06-2026" } }, "gridBatch", "CB:ExportFetch~");
-            Assert.Contains("ClickBtn", page.Html);
+            Assert.Contains("\"cpBatchData\":\"ClickBtn\"", page.Html);
             page.PostBack(new Dictionary<string, string> { { "DtPayOut", "15-06-2026" } }, button: "btnHideExport");
             Assert.Contains("SHORTAGE_REPORTING_15062026_1.csv", page.Response.Content.Headers.ContentDisposition.ToString());
             Assert.Equal("N,2026J01,JME01,INE009A01021,60", page.Html.Trim());

@@ -10,7 +10,7 @@
 <body>
     <form id="form1" runat="server">
         <h3>Shortage Reporting To NSE</h3>
-        <p>Pay-out date <dxe:ASPxDateEdit ID="DtPayOut" runat="server" />
+        <p>Pay-out date <dxe:ASPxDateEdit ID="DtPayOut" runat="server" EditFormatString="dd-MM-yyyy" />
             <input type="button" value="Show" onclick="gridBatch.PerformCallback('BindGrid~')" />
             <input type="button" value="Export" onclick="gridBatch.PerformCallback('ExportFetch~')" />
             <asp:Button ID="btnHideExport" runat="server" OnClick="btnHideExport_Click" style="display:none" /></p>
