@@ -2,8 +2,8 @@
 -- company holds their open F&O positions (E1, E2); a short delivery in the seeded BSE settlement, delivery pay-out
 -- 2026-12-02 (E3); stocks pledged by one of the clients (R4).
 insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_ucc, cnt_branchId)
-values ('CLX0000001', 'Ravi', 'Kumar', 'RK001', 1), ('CLX0000002', 'Sita', 'Devi', 'SD002', 1);
-insert into tbl_master_groupmaster (gpm_code, gpm_description, gpm_Type) values ('FAM1', 'Kumar family', 'Family');
+values ('CLX0000001', 'Arjun', 'Mehta', 'AM101', 1), ('CLX0000002', 'Divya', 'Mehta', 'DM102', 1);
+insert into tbl_master_groupmaster (gpm_code, gpm_description, gpm_Type) values ('FAM1', 'Mehta family', 'Family');
 insert into tbl_trans_group (grp_contactId, grp_groupMaster)
 select c, gpm_id from tbl_master_groupmaster, unnest(array['CLX0000001', 'CLX0000002']) c where gpm_code = 'FAM1';
 
