@@ -1,4 +1,4 @@
--- Export files (E1-E3): the export log, the clients' F&O positions (XTS position file, custom files), the clients'
+-- Export files (E1-E3): the export log, the F&O trades' instrument (XTS position file, custom files), the clients'
 -- delivery obligations (NSE shortage reporting), and their procedures.
 create table Trans_Exportfiles (
     ExportFiles_ID serial primary key,
@@ -14,22 +14,9 @@ create table Trans_Exportfiles (
     ExportFiles_ModifyDateTime datetime
 );
 
--- One row per client, F&O contract and day: the quantity bought (+) or sold (-) that day and its price.
--- A client's open position in a contract on a date is the sum of its rows up to that date.
-create table Trans_XTSPositions (
-    XTSPositions_ID serial primary key,
-    XTSPositions_CompanyID varchar(10),
-    XTSPositions_Segment int,                -- exch_internalId of an F&O segment
-    XTSPositions_CustomerID varchar(10),     -- tbl_master_contact.cnt_internalId
-    XTSPositions_Date datetime,
-    XTSPositions_Instrument varchar(10),     -- FUTIDX, FUTSTK, OPTIDX, OPTSTK
-    XTSPositions_Symbol varchar(20),
-    XTSPositions_ExpiryDate datetime,
-    XTSPositions_StrikePrice numeric(18,2) default 0,
-    XTSPositions_OptionType varchar(2) default 'XX',   -- CE, PE; XX for futures
-    XTSPositions_Quantity int,
-    XTSPositions_Price numeric(18,4)
-);
+-- The positions come from the F&O trades (Trans_FOTrades, 54_obligation_fo.sql): a client's open position in a contract
+-- on a date is the sum of its trades up to that date, bought (B) + and sold (S) -.
+alter table Trans_FOTrades add column FOTrades_Instrument varchar(10);  -- FUTIDX, FUTSTK, OPTIDX, OPTSTK
 
 -- What a client has to deliver in a settlement (securities sold) and what he has delivered so far.
 create table Trans_ClientDeliveries (
@@ -73,18 +60,19 @@ begin
     open head for select 'XTS_POSITION_' || to_char(day, 'DDMMYYYY') || '_' || batch as "filename1", batch as "rowno";
     return next head;
     open lines for
-        select coalesce(c.cnt_ucc, p.XTSPositions_CustomerID) as "ClientCode", exportfiles_segmentname(segment) as "Exchange",
-            p.XTSPositions_Instrument as "Instrument", p.XTSPositions_Symbol as "Symbol",
-            to_char(p.XTSPositions_ExpiryDate, 'DDMonYYYY') as "Expiry", p.XTSPositions_StrikePrice as "Strike",
-            p.XTSPositions_OptionType as "OptionType", sum(p.XTSPositions_Quantity) as "NetQty",
-            round(sum(p.XTSPositions_Quantity * p.XTSPositions_Price) / sum(p.XTSPositions_Quantity), 2) as "NetPrice"
-        from Trans_XTSPositions p left join tbl_master_contact c on c.cnt_internalId = p.XTSPositions_CustomerID
-        where p.XTSPositions_CompanyID = companyid and p.XTSPositions_Segment = segment
-          and p.XTSPositions_Date::date <= day and p.XTSPositions_ExpiryDate::date >= day
-          and p.XTSPositions_CustomerID = any (string_to_array(replace(replace(clientsid, '''', ''), ' ', ''), ','))
-        group by 1, 3, 4, p.XTSPositions_ExpiryDate, 6, 7
-        having sum(p.XTSPositions_Quantity) <> 0
-        order by 1, 4, p.XTSPositions_ExpiryDate, 6, 7;
+        select coalesce(c.cnt_ucc, p.FOTrades_CustomerID) as "ClientCode", exportfiles_segmentname(segment) as "Exchange",
+            p.FOTrades_Instrument as "Instrument", p.FOTrades_Symbol as "Symbol",
+            to_char(p.FOTrades_Expiry, 'DDMonYYYY') as "Expiry", p.FOTrades_Strike::numeric(18,2) as "Strike",
+            p.FOTrades_OptionType as "OptionType", sum(p.qty)::bigint as "NetQty",
+            round(sum(p.qty * p.FOTrades_Price) / sum(p.qty), 2) as "NetPrice"
+        from (select *, case FOTrades_BuySell when 'B' then 1 else -1 end * FOTrades_Quantity qty from Trans_FOTrades) p
+            left join tbl_master_contact c on c.cnt_internalId = p.FOTrades_CustomerID
+        where p.FOTrades_CompanyID = companyid and p.FOTrades_Segment = segment
+          and p.FOTrades_TradeDate::date <= day and p.FOTrades_Expiry::date >= day
+          and p.FOTrades_CustomerID = any (string_to_array(replace(replace(clientsid, '''', ''), ' ', ''), ','))
+        group by 1, 3, 4, p.FOTrades_Expiry, 6, 7
+        having sum(p.qty) <> 0
+        order by 1, 4, p.FOTrades_Expiry, 6, 7;
     return next lines;
 end $$;
 
@@ -94,17 +82,17 @@ create function customfiles_lines(companyid varchar, segment int, fromdate times
 returns table ("Date" text, "ClientCode" varchar, "Instrument" varchar, "Symbol" varchar, "Expiry" text,
     "Strike" numeric, "OptionType" varchar, "Quantity" bigint, "Price" numeric)
 language sql as $$
-    select case when filetype = 'NET' then to_char(todate, 'DD-Mon-YYYY') else to_char(p.XTSPositions_Date, 'DD-Mon-YYYY') end,
-        coalesce(c.cnt_ucc, p.XTSPositions_CustomerID), p.XTSPositions_Instrument, p.XTSPositions_Symbol,
-        to_char(p.XTSPositions_ExpiryDate, 'DD-Mon-YYYY'), p.XTSPositions_StrikePrice, p.XTSPositions_OptionType,
-        sum(p.XTSPositions_Quantity),
-        coalesce(round(sum(p.XTSPositions_Quantity * p.XTSPositions_Price) / nullif(sum(p.XTSPositions_Quantity), 0), 2), 0)
-    from Trans_XTSPositions p left join tbl_master_contact c on c.cnt_internalId = p.XTSPositions_CustomerID
-    where p.XTSPositions_CompanyID = companyid and p.XTSPositions_Segment = segment
-      and p.XTSPositions_Date::date between fromdate::date and todate::date
-      and (trim(clients) = '' or p.XTSPositions_CustomerID = any (string_to_array(replace(replace(clients, '''', ''), ' ', ''), ',')))
-    group by 1, 2, 3, 4, p.XTSPositions_ExpiryDate, 6, 7
-    order by 2, min(p.XTSPositions_Date), 4, p.XTSPositions_ExpiryDate, 6, 7
+    select case when filetype = 'NET' then to_char(todate, 'DD-Mon-YYYY') else to_char(p.FOTrades_TradeDate, 'DD-Mon-YYYY') end,
+        coalesce(c.cnt_ucc, p.FOTrades_CustomerID), p.FOTrades_Instrument, p.FOTrades_Symbol,
+        to_char(p.FOTrades_Expiry, 'DD-Mon-YYYY'), p.FOTrades_Strike::numeric(18,2), p.FOTrades_OptionType,
+        sum(p.qty)::bigint, coalesce(round(sum(p.qty * p.FOTrades_Price) / nullif(sum(p.qty), 0), 2), 0)
+    from (select *, case FOTrades_BuySell when 'B' then 1 else -1 end * FOTrades_Quantity qty from Trans_FOTrades) p
+        left join tbl_master_contact c on c.cnt_internalId = p.FOTrades_CustomerID
+    where p.FOTrades_CompanyID = companyid and p.FOTrades_Segment = segment
+      and p.FOTrades_TradeDate::date between fromdate::date and todate::date
+      and (trim(clients) = '' or p.FOTrades_CustomerID = any (string_to_array(replace(replace(clients, '''', ''), ' ', ''), ',')))
+    group by 1, 2, 3, 4, p.FOTrades_Expiry, 6, 7
+    order by 2, min(p.FOTrades_TradeDate), 4, p.FOTrades_Expiry, 6, 7
 $$;
 
 -- management/customfiles.aspx: a custom file of the type (DAILY: one line per client, day and contract; NET: one per

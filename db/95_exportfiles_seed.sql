@@ -1,5 +1,5 @@
 -- Rows to try the export files and client records pages with: two clients in a group; an NSE F&O user (xts / xts) whose
--- company holds their open F&O positions (E1, E2); a short delivery in the seeded BSE settlement, delivery pay-out
+-- company holds their F&O trades (E1, E2); a short delivery in the seeded BSE settlement, delivery pay-out
 -- 2026-12-02 (E3); stocks pledged by one of the clients (R4).
 insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_ucc, cnt_branchId)
 values ('CLX0000001', 'Arjun', 'Mehta', 'AM101', 1), ('CLX0000002', 'Divya', 'Mehta', 'DM102', 1);
@@ -11,12 +11,12 @@ insert into tbl_master_user (user_id, user_name, user_loginId, user_password, us
 values (56, 'F&O Desk', 'xts', 'xts', 1, 'COR0000001', 9);
 insert into tbl_trans_access (acc_userid, acc_menuid) select 56, mnu_id from tbl_trans_menu;
 
-insert into Trans_XTSPositions (XTSPositions_CompanyID, XTSPositions_Segment, XTSPositions_CustomerID, XTSPositions_Date,
-    XTSPositions_Instrument, XTSPositions_Symbol, XTSPositions_ExpiryDate, XTSPositions_StrikePrice, XTSPositions_OptionType,
-    XTSPositions_Quantity, XTSPositions_Price)
-values ('COR0000001', 3, 'CLX0000001', '2026-12-14', 'FUTIDX', 'NIFTY', '2026-12-31', 0, 'XX', 75, 24000),
-       ('COR0000001', 3, 'CLX0000001', '2026-12-15', 'OPTIDX', 'NIFTY', '2026-12-31', 24500, 'CE', -75, 120),
-       ('COR0000001', 3, 'CLX0000002', '2026-12-15', 'FUTSTK', 'RELIANCE', '2027-01-28', 0, 'XX', 500, 1300);
+insert into Trans_FOTrades (FOTrades_CompanyID, FOTrades_Segment, FOTrades_CustomerID, FOTrades_TradeDate,
+    FOTrades_Instrument, FOTrades_Symbol, FOTrades_Expiry, FOTrades_Strike, FOTrades_OptionType,
+    FOTrades_BuySell, FOTrades_Quantity, FOTrades_Price)
+values ('COR0000001', 3, 'CLX0000001', '2026-12-14', 'FUTIDX', 'NIFTY', '2026-12-31', 0, 'XX', 'B', 75, 24000),
+       ('COR0000001', 3, 'CLX0000001', '2026-12-15', 'OPTIDX', 'NIFTY', '2026-12-31', 24500, 'CE', 'S', 75, 120),
+       ('COR0000001', 3, 'CLX0000002', '2026-12-15', 'FUTSTK', 'RELIANCE', '2027-01-28', 0, 'XX', 'B', 500, 1300);
 
 insert into Trans_ClientDeliveries (ClientDeliveries_CompanyID, ClientDeliveries_Segment, ClientDeliveries_SettlementID,
     ClientDeliveries_CustomerID, ClientDeliveries_ISIN, ClientDeliveries_Quantity, ClientDeliveries_Received)

@@ -14,21 +14,21 @@ namespace BackOffice.Tests
             return new PageClient().SignIn("jlfo", "pw1107");
         }
 
-        static void Position(string client, string date, string instrument, string symbol, int quantity, decimal price)
+        static void Trade(string client, string date, string instrument, string symbol, string buySell, int quantity, decimal price)
         {
-            Db.Execute("insert into Trans_XTSPositions (XTSPositions_CompanyID, XTSPositions_Segment, XTSPositions_CustomerID, XTSPositions_Date, "
-                + "XTSPositions_Instrument, XTSPositions_Symbol, XTSPositions_ExpiryDate, XTSPositions_Quantity, XTSPositions_Price) "
-                + "values ('COR0000001', 3, $1, $2::date, $3, $4, '2027-01-28', $5, $6)", client, date, instrument, symbol, quantity, price);
+            Db.Execute("insert into Trans_FOTrades (FOTrades_CompanyID, FOTrades_Segment, FOTrades_CustomerID, FOTrades_TradeDate, "
+                + "FOTrades_Instrument, FOTrades_Symbol, FOTrades_Expiry, FOTrades_BuySell, FOTrades_Quantity, FOTrades_Price) "
+                + "values ('COR0000001', 3, $1, $2::date, $3, $4, '2027-01-28', $5, $6, $7)", client, date, instrument, symbol, buySell, quantity, price);
         }
 
         [Fact]
         public void E1_PositionFileOfClientsChosenInTheSelectionList()
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ1000001', 'Ravi', 'JRK01', 1) on conflict do nothing");
-            Db.Execute("delete from Trans_XTSPositions where XTSPositions_CustomerID = 'CLJ1000001'");
+            Db.Execute("delete from Trans_FOTrades where FOTrades_CustomerID = 'CLJ1000001'");
             Db.Execute("delete from Trans_Exportfiles where Exportfiles_CreateUser = 1107 and ExportFiles_Type = 'XTS Position csv'");
-            Position("CLJ1000001", "2026-11-02", "FUTIDX", "NIFTY", 75, 24000);
-            Position("CLJ1000001", "2026-11-03", "FUTIDX", "NIFTY", -25, 24100);
+            Trade("CLJ1000001", "2026-11-02", "FUTIDX", "NIFTY", "B", 75, 24000);
+            Trade("CLJ1000001", "2026-11-03", "FUTIDX", "NIFTY", "S", 25, 24100);
             var page = SignInFo();
             page.Get("Reports/PositionFileXTS.aspx");
             page.PostBack(new Dictionary<string, string> { { "c", "rdbClientSel" }, { "g", "rdddlgrouptypeAll" }, { "b", "rdbranchAll" },
@@ -62,10 +62,10 @@ namespace BackOffice.Tests
         public void E2_CustomFileOfNetPositions()
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ2000001', 'Anil', 'JAN01', 1) on conflict do nothing");
-            Db.Execute("delete from Trans_XTSPositions where XTSPositions_CustomerID = 'CLJ2000001'");
+            Db.Execute("delete from Trans_FOTrades where FOTrades_CustomerID = 'CLJ2000001'");
             Db.Execute("delete from Trans_Exportfiles where Exportfiles_CreateUser = 1107 and ExportFiles_Type = 'CUSTOMFILES'");
-            Position("CLJ2000001", "2026-10-05", "FUTSTK", "TCS", 175, 4000);
-            Position("CLJ2000001", "2026-10-06", "FUTSTK", "TCS", 175, 4020);
+            Trade("CLJ2000001", "2026-10-05", "FUTSTK", "TCS", "B", 175, 4000);
+            Trade("CLJ2000001", "2026-10-06", "FUTSTK", "TCS", "B", 175, 4020);
             var page = SignInFo();
             page.Get("management/customfiles.aspx");
             var fields = new Dictionary<string, string> { { "dtfrom", "01-09-2026" }, { "dtto", "30-09-2026" }, { "txtClient_hidden", "CLJ2000001" }, { "cmbfiletype", "NET" } };
