@@ -18,11 +18,11 @@ values ('FAM01', 'Shah family', 'Family', 'shah.family@example.com');
 insert into tbl_trans_group (grp_contactId, grp_groupMaster) select 'CLF0000001', gpm_id from tbl_master_groupmaster where gpm_code = 'FAM01';
 
 insert into Trans_FOTrades (FOTrades_CompanyID, FOTrades_Segment, FOTrades_CustomerID, FOTrades_TradeDate, FOTrades_Symbol,
-    FOTrades_Expiry, FOTrades_Strike, FOTrades_OptionType, FOTrades_BuySell, FOTrades_Quantity, FOTrades_Price)
-values ('COR0000001', 3, 'CLF0000001', '2026-12-01', 'NIFTY', '2026-12-31', 0, 'XX', 'B', 75, 26000),
-       ('COR0000001', 3, 'CLF0000001', '2026-12-02', 'NIFTY', '2026-12-31', 0, 'XX', 'S', 25, 26150),
-       ('COR0000001', 3, 'CLF0000002', '2026-12-01', 'NIFTY', '2026-12-31', 26000, 'CE', 'B', 150, 120),
-       ('COR0000001', 3, 'CLF0000002', '2026-12-02', 'NIFTY', '2026-12-31', 26000, 'CE', 'S', 75, 135.5);
+    FOTrades_Expiry, FOTrades_Strike, FOTrades_OptionType, FOTrades_BuySell, FOTrades_Quantity, FOTrades_Price, FOTrades_Instrument)
+values ('COR0000001', 3, 'CLF0000001', '2026-12-01', 'NIFTY', '2026-12-31', 0, 'XX', 'B', 75, 26000, 'FUTIDX'),
+       ('COR0000001', 3, 'CLF0000001', '2026-12-02', 'NIFTY', '2026-12-31', 0, 'XX', 'S', 25, 26150, 'FUTIDX'),
+       ('COR0000001', 3, 'CLF0000002', '2026-12-01', 'NIFTY', '2026-12-31', 26000, 'CE', 'B', 150, 120, 'OPTIDX'),
+       ('COR0000001', 3, 'CLF0000002', '2026-12-02', 'NIFTY', '2026-12-31', 26000, 'CE', 'S', 75, 135.5, 'OPTIDX');
 insert into Trans_FOSettlementPrice (FOSettlementPrice_Date, FOSettlementPrice_Symbol, FOSettlementPrice_Expiry,
     FOSettlementPrice_Strike, FOSettlementPrice_OptionType, FOSettlementPrice_Price)
 values ('2026-12-01', 'NIFTY', '2026-12-31', 0, 'XX', 26080), ('2026-12-02', 'NIFTY', '2026-12-31', 0, 'XX', 26120),
