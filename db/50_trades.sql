@@ -45,9 +45,10 @@ create type bse_import_result as (LockMsg varchar, missingproducts refcursor, un
 -- The shared BSE cash-market trade import. layout names the comma-separated fields of a line in their order:
 -- tradeno, date (yyyy-mm-dd, dd/mm/yyyy, dd-mm-yyyy or dd-Mon-yyyy), terminal, ucc, scrip (BSE code), bs (B/BUY/1 buy,
 -- else sell), qty, rate; quotes and blanks are dropped; lines whose qty is not a number (headers) are skipped.
--- Refuses (LockMsg) trade dates on or before lcktradedate, after expiredate, or without a settlement; otherwise replaces
--- the company segment's trades of the same date and trade number and answers: trade dates with unknown products,
--- unknown client UCCs, the summary per settlement (net = buy - sell), unknown terminals, the trade date.
+-- Refuses (LockMsg) a file without trades, trade dates on or before lcktradedate, after expiredate or without a
+-- settlement; otherwise replaces the company segment's trades of the same date and trade number and answers: trade
+-- dates with unknown products, unknown client UCCs, the summary per settlement (net = buy - sell), unknown terminals,
+-- the trade date.
 create function bse_import(layout varchar, modifyuser varchar, excsegmt int, filepath varchar, companyid varchar,
     lcktradedate date, expiredate date) returns bse_import_result language plpgsql as $$
 declare
@@ -81,6 +82,7 @@ begin
 
     select min(tradedate), max(tradedate) into d1, d2 from bse_file;
     msg := case
+        when d1 is null then 'No trades found in the file for this format.'
         when d1 <= lcktradedate then 'Trades up to ' || to_char(lcktradedate, 'DD-MM-YYYY') || ' are locked: the file has trades of ' || to_char(d1, 'DD-MM-YYYY') || '.'
         when d2 > expiredate then 'The licence expired on ' || to_char(expiredate, 'DD-MM-YYYY') || ': the file has trades of ' || to_char(d2, 'DD-MM-YYYY') || '.'
         when exists (select from bse_file where settno is null) then 'No settlement found for trade date '
