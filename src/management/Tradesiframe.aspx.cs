@@ -269,8 +269,8 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    ShowSummary(dt);
                     importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "  Successfully Uploaded !!" + "<br>";
+                    ShowSummary(dt);
                 }
 
 
