@@ -115,43 +115,28 @@ begin
     return (msg, c0, c1, c2, c3, c4);
 end $$;
 
--- The 16 imports of Tradesiframe's ddlFileList, each bse_import with its layout (a line's fields, in order):
---  1 SP_INSUP_BSE_Trade            CSE-BSE                tradeno,date,terminal,ucc,scrip,bs,qty,rate
---  2 SP_INSUP_BSE_Trade2           BSE member trade file  terminal,scrip,rate,qty,date,ucc,bs,tradeno
---  3 SP_INSUP_BSE_Trade3           BSE TWS                terminal,tradeno,date,scrip,bs,qty,rate,ucc
---  4 Import_BSETradeODIN           ODIN                   tradeno,terminal,ucc,scrip,bs,qty,rate,date
---  5 Import_BSETrades_NOW          NOW                    date,tradeno,ucc,scrip,bs,qty,rate,terminal
---  6 SP_INSUP_BSE_TradeAuctionSell auction offeror (sell) scrip,ucc,qty,rate,bs,tradeno,date,terminal
---  7 SP_INSUP_BSE_Trade4           FastTrade              date,terminal,ucc,tradeno,scrip,bs,qty,rate
---  8 ImportTrade_BSECM_Class       Class                  ucc,scrip,bs,qty,rate,tradeno,date,terminal
---  9 SP_INSUP_BSE_OFSTrades        offer for sale         tradeno,date,scrip,ucc,bs,qty,rate,terminal
--- 10 SP_INSUP_BSE_BBTrades         buy-back               tradeno,date,scrip,ucc,qty,rate,bs,terminal
--- 11 Import_BSETradeODIN_Report    ODIN CSV report        date,terminal,tradeno,ucc,scrip,bs,qty,rate
--- 12 Import_BSECMTrades_Influx     Influx                 tradeno,scrip,bs,qty,rate,ucc,terminal,date
--- 13 Tradeimport_BseCMAtin         Atin                   ucc,tradeno,date,terminal,scrip,bs,qty,rate
--- 14 Import_BSETrades_BEST         BEST (txt)             terminal,ucc,scrip,bs,qty,rate,tradeno,date
--- 15 Import_TradeBSECM_MOSL        MOSL                   date,ucc,scrip,bs,qty,rate,tradeno,terminal
--- 16 Import_TradeBSECM_Other       other                  date,tradeno,terminal,ucc,scrip,bs,qty,rate
+-- The 16 imports of Tradesiframe's ddlFileList (its number and format in the comment), each bse_import with the
+-- layout of its file: the fields of a line, in order.
 do $$
 declare p record;
 begin
     for p in select split_part(x, ' ', 1) as name, split_part(x, ' ', 2) as layout from unnest(array[
-        'SP_INSUP_BSE_Trade tradeno,date,terminal,ucc,scrip,bs,qty,rate',
-        'SP_INSUP_BSE_Trade2 terminal,scrip,rate,qty,date,ucc,bs,tradeno',
-        'SP_INSUP_BSE_Trade3 terminal,tradeno,date,scrip,bs,qty,rate,ucc',
-        'Import_BSETradeODIN tradeno,terminal,ucc,scrip,bs,qty,rate,date',
-        'Import_BSETrades_NOW date,tradeno,ucc,scrip,bs,qty,rate,terminal',
-        'SP_INSUP_BSE_TradeAuctionSell scrip,ucc,qty,rate,bs,tradeno,date,terminal',
-        'SP_INSUP_BSE_Trade4 date,terminal,ucc,tradeno,scrip,bs,qty,rate',
-        'ImportTrade_BSECM_Class ucc,scrip,bs,qty,rate,tradeno,date,terminal',
-        'SP_INSUP_BSE_OFSTrades tradeno,date,scrip,ucc,bs,qty,rate,terminal',
-        'SP_INSUP_BSE_BBTrades tradeno,date,scrip,ucc,qty,rate,bs,terminal',
-        'Import_BSETradeODIN_Report date,terminal,tradeno,ucc,scrip,bs,qty,rate',
-        'Import_BSECMTrades_Influx tradeno,scrip,bs,qty,rate,ucc,terminal,date',
-        'Tradeimport_BseCMAtin ucc,tradeno,date,terminal,scrip,bs,qty,rate',
-        'Import_BSETrades_BEST terminal,ucc,scrip,bs,qty,rate,tradeno,date',
-        'Import_TradeBSECM_MOSL date,ucc,scrip,bs,qty,rate,tradeno,terminal',
-        'Import_TradeBSECM_Other date,tradeno,terminal,ucc,scrip,bs,qty,rate']) x
+        'SP_INSUP_BSE_Trade tradeno,date,terminal,ucc,scrip,bs,qty,rate',               --  1 CSE-BSE
+        'SP_INSUP_BSE_Trade2 terminal,scrip,rate,qty,date,ucc,bs,tradeno',              --  2 BSE member trade file
+        'SP_INSUP_BSE_Trade3 terminal,tradeno,date,scrip,bs,qty,rate,ucc',              --  3 BSE TWS
+        'Import_BSETradeODIN tradeno,terminal,ucc,scrip,bs,qty,rate,date',              --  4 ODIN
+        'Import_BSETrades_NOW date,tradeno,ucc,scrip,bs,qty,rate,terminal',             --  5 NOW
+        'SP_INSUP_BSE_TradeAuctionSell scrip,ucc,qty,rate,bs,tradeno,date,terminal',    --  6 auction offeror (sell)
+        'SP_INSUP_BSE_Trade4 date,terminal,ucc,tradeno,scrip,bs,qty,rate',              --  7 FastTrade
+        'ImportTrade_BSECM_Class ucc,scrip,bs,qty,rate,tradeno,date,terminal',          --  8 Class
+        'SP_INSUP_BSE_OFSTrades tradeno,date,scrip,ucc,bs,qty,rate,terminal',           --  9 offer for sale
+        'SP_INSUP_BSE_BBTrades tradeno,date,scrip,ucc,qty,rate,bs,terminal',            -- 10 buy-back
+        'Import_BSETradeODIN_Report date,terminal,tradeno,ucc,scrip,bs,qty,rate',       -- 11 ODIN CSV report
+        'Import_BSECMTrades_Influx tradeno,scrip,bs,qty,rate,ucc,terminal,date',        -- 12 Influx
+        'Tradeimport_BseCMAtin ucc,tradeno,date,terminal,scrip,bs,qty,rate',            -- 13 Atin
+        'Import_BSETrades_BEST terminal,ucc,scrip,bs,qty,rate,tradeno,date',            -- 14 BEST (txt)
+        'Import_TradeBSECM_MOSL date,ucc,scrip,bs,qty,rate,tradeno,terminal',           -- 15 MOSL
+        'Import_TradeBSECM_Other date,tradeno,terminal,ucc,scrip,bs,qty,rate']) x       -- 16 other
     loop
         execute format('create function %I(modifyuser varchar, excsegmt int, filepath varchar, exchangetrades_companyid varchar,'
             ' lcktradedate date, expiredate date) returns bse_import_result language sql as $f$ select * from bse_import(%L,'
