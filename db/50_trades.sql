@@ -82,7 +82,6 @@ begin
 
     select min(tradedate), max(tradedate) into d1, d2 from bse_file;
     msg := case
-        when d1 is null then 'No trades found in the file for this format.'
         when d1 <= lcktradedate then 'Trades up to ' || to_char(lcktradedate, 'DD-MM-YYYY') || ' are locked: the file has trades of ' || to_char(d1, 'DD-MM-YYYY') || '.'
         when d2 > expiredate then 'The licence expired on ' || to_char(expiredate, 'DD-MM-YYYY') || ': the file has trades of ' || to_char(d2, 'DD-MM-YYYY') || '.'
         when exists (select from bse_file where settno is null) then 'No settlement found for trade date '
