@@ -109,7 +109,7 @@ public partial class management_frm_INPXClosingRates : System.Web.UI.Page
                     {
                         string strDate = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         string FilePath = @"../ExportFiles/ServerDebugging/Import_EDF_Trades" + strDate + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ProcParams, "Import_EDF_Trades"), FilePath, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ProcParams, "Import_INPXClosingRates"), FilePath, false);
                     }
 
                     if (dsSucount.Tables.Count > 0)

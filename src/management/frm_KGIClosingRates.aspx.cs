@@ -116,7 +116,7 @@ public partial class management_frm_KGIClosingRates : System.Web.UI.Page
                     {
                         string strDate = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         string FilePath = @"../ExportFiles/ServerDebugging/Import_EDF_Trades" + strDate + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ProcParams, "Import_EDF_Trades"), FilePath, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ProcParams, "Import_INKXClosingRates"), FilePath, false);
                     }
 
                     if (dsSucount.Tables.Count > 0)

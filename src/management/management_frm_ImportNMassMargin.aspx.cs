@@ -73,7 +73,7 @@ public partial class management_frm_ImportNMassMargin : System.Web.UI.Page, IReq
                     {
                         string localPath = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         string FilePath = "../ExportFiles/ServerDebugging/Import_BerkeleyTrades" + localPath + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(strData, "Import_BerkeleyTrades"), FilePath, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(strData, "Import_NMass_Margin"), FilePath, false);
                     }
                     if (dsimport.Tables.Count > 0)
                     {
