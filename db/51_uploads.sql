@@ -54,7 +54,7 @@ create table Config_GlobalSettings (
     primary key (GlobalSettings_SegmentID, GlobalSettings_Name)
 );
 
-create function GetGlobalSettingsValue(segmentid int, settingname varchar) returns int language sql stable as $$
+create function "GetGlobalSettingsValue"(segmentid int, settingname varchar) returns int language sql stable as $$
     select coalesce((select GlobalSettings_Value from Config_GlobalSettings
         where GlobalSettings_SegmentID = segmentid and GlobalSettings_Name = settingname), 0)
 $$;

@@ -41,9 +41,9 @@ namespace BackOffice.Tests
         public void T4_EpiFileIsImported()
         {
             Db.Execute("delete from Trans_EarlyPayIn where EarlyPayIn_UCC = 'TE4UCC'");
-            var page = Upload("frm_ImportEPI.aspx", "MarketStatsSelectFile", "e4.csv", "2026240,D,TE4UCC,E4SYM,25\n");
+            var page = Upload("frm_ImportEPI.aspx", "MarketStatsSelectFile", "e4.csv", "2026904,D,TE4UCC,E4SYM,25\n");
             Assert.Contains("alert('File Imported Successfully!')", page.Html);
-            Assert.Equal(1, Count("Trans_EarlyPayIn where EarlyPayIn_UCC = 'TE4UCC' and EarlyPayIn_Quantity = 25 and EarlyPayIn_SettlementNumber = '2026240'"));
+            Assert.Equal(1, Count("Trans_EarlyPayIn where EarlyPayIn_UCC = 'TE4UCC' and EarlyPayIn_Quantity = 25 and EarlyPayIn_SettlementNumber = '2026904'"));
         }
 
         [Fact]
