@@ -1198,7 +1198,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                 ScriptManager.RegisterStartupScript(this, this.GetType(), "jscript3", "MailsendT();", true);
                 CName.Text = dtClients.Rows[CurrentPage]["Name"].ToString();
                 CID.Value = dtClients.Rows[CurrentPage]["CustomerTrades_CustomerID"].ToString();
-                HtmlDisplay();
+                procedure();
                 ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + subject + "')", true);
 
                 body = "";
@@ -1717,8 +1717,8 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 
                 if (ds.Tables[1].Rows[0]["SttaxSummary_RoundOffAmount"] != System.DBNull.Value)
                 {
-                    html = html + "<tr><td align=left style=\"width:30%;\">STT Round Off :</td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(Convert.ToDecimal(ds.Tables[1].Rows[0]["SttaxSummary_RoundOffAmount"].ToString()))) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
-                    charges = charges - Convert.ToDecimal((ds.Tables[1].Rows[0]["SttaxSummary_RoundOffAmount"]));
+                    html = html + "<tr><td align=left style=\"width:30%;\">STT Round Off :</td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Convert.ToDecimal(ds.Tables[1].Rows[0]["SttaxSummary_RoundOffAmount"].ToString())) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
+                    charges = charges + Convert.ToDecimal((ds.Tables[1].Rows[0]["SttaxSummary_RoundOffAmount"]));
                 }
 
                 if (ViewState["SEBIFEE"].ToString() == "YES")
@@ -1894,6 +1894,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
             {
                 result = result_s[0, 0].ToString();
                 dtfor.Value = Convert.ToDateTime(result);
+                SEBIFEE();
             }
             SqlCommand sqlcmd = new SqlCommand();
             sqlcmd.Connection = con;
