@@ -158,7 +158,7 @@ begin
 end $$;
 
 -- The printed bills of the listed clients ('ID1','ID2',...): the trade lines with the bill's figures split into
--- debit (BUY) and credit (SELL) columns, and the delivery position summary (subreport)
+-- debit (BUY) and credit (SELL) columns, and the delivery position summary (subreport); as text, which the page formats
 create function "Sp_ObligationStatementCM_CRYSTAL"(segment int, companyid text, clientsid text, fordate timestamp, settno text,
     setttype text, mastersegment text default null)
 returns setof refcursor language plpgsql as $$
@@ -166,21 +166,21 @@ declare c0 refcursor; c1 refcursor;
 begin
     open c0 for select t.client as "ClientID", trim(coalesce(cnt_firstName, '') || ' ' || coalesce(cnt_lastName, '')) as "ClientName",
             settno || setttype as "SettNo", instrument as "Instrument", to_char(tradedate, 'DD-MM-YYYY') as "Tradedate", tradeno as "Tradeno",
-            case buysell when 'B' then qty end as "BuyQuantity", case buysell when 'S' then qty end as "SellQuantity",
-            case sqr when qty then 'Sqr' when 0 then 'Dlv' else 'Sqr/Dlv' end as "BrokerageType", price as "UnitPrice", ubrk as "UnitBrokerage",
-            netrate as "NetRatePerUnit", case buysell when 'B' then amount end as "AmountDr", case buysell when 'S' then amount end as "AmountCr",
-            null::numeric as "SqrPrLosQtyBUY", nullif(sqrqty, 0) as "SqrPrLosQtySELL",
-            case when dlvqty < 0 then -dlvqty end as "DelobligationQtyBUY", case when dlvqty > 0 then dlvqty end as "DelobligationQtySELL",
-            case when sqramount < 0 then -sqramount end as "SqrPrLosQtyAmountBUY", case when sqramount > 0 then sqramount end as "SqrPrLosQtyAmountSELL",
-            case when dlvamount < 0 then -dlvamount end as "DelobligationAmountBUY", case when dlvamount > 0 then dlvamount end as "DelobligationAmountSELL",
-            secsqr as "SecSqr", secdlv as "SecDlv",
-            case when sn < 0 then -sn end as "scripnetBUY", case when sn >= 0 then sn end as "scripnetSELL",
-            sum(case buysell when 'B' then qty end) over p as "scripnetqtybuy", sum(case buysell when 'S' then qty end) over p as "scripnetqtysell",
-            brkgtax as "Servicetaxonbrkg", trancharge as "TranCharge", trantax as "SrvTaxTranCharges", stampduty as "TotalStamduty",
-            b.sbc as "SBCAmount", b.kkc as "KKCAmount", sttroundoff as "SttaxRoundOffAmount", b.sebifee as "sebifee", sebitax as "ServicTaxSebi",
-            totalcharges as "totalchrg", case when gross < 0 then -gross end as "grossbillBUY", case when gross >= 0 then gross end as "grossbillSELL",
-            case when roundoff < 0 then -roundoff end as "roundoffadjustBUY", case when roundoff >= 0 then roundoff end as "roundoffadjustSELL",
-            case when net < 0 then -net end as "netBUY", case when net >= 0 then net end as "netSELL"
+            case buysell when 'B' then qty end::text as "BuyQuantity", case buysell when 'S' then qty end::text as "SellQuantity",
+            case sqr when qty then 'Sqr' when 0 then 'Dlv' else 'Sqr/Dlv' end as "BrokerageType", price::text as "UnitPrice", ubrk::text as "UnitBrokerage",
+            netrate::text as "NetRatePerUnit", case buysell when 'B' then amount end::text as "AmountDr", case buysell when 'S' then amount end::text as "AmountCr",
+            null::text as "SqrPrLosQtyBUY", nullif(sqrqty, 0)::text as "SqrPrLosQtySELL",
+            case when dlvqty < 0 then -dlvqty end::text as "DelobligationQtyBUY", case when dlvqty > 0 then dlvqty end::text as "DelobligationQtySELL",
+            case when sqramount < 0 then -sqramount end::text as "SqrPrLosQtyAmountBUY", case when sqramount > 0 then sqramount end::text as "SqrPrLosQtyAmountSELL",
+            case when dlvamount < 0 then -dlvamount end::text as "DelobligationAmountBUY", case when dlvamount > 0 then dlvamount end::text as "DelobligationAmountSELL",
+            secsqr::text as "SecSqr", secdlv::text as "SecDlv",
+            case when sn < 0 then -sn end::text as "scripnetBUY", case when sn >= 0 then sn end::text as "scripnetSELL",
+            (sum(case buysell when 'B' then qty end) over p)::text as "scripnetqtybuy", (sum(case buysell when 'S' then qty end) over p)::text as "scripnetqtysell",
+            brkgtax::text as "Servicetaxonbrkg", trancharge::text as "TranCharge", trantax::text as "SrvTaxTranCharges", stampduty::text as "TotalStamduty",
+            b.sbc as "SBCAmount", b.kkc as "KKCAmount", sttroundoff::text as "SttaxRoundOffAmount", b.sebifee::text as "sebifee", sebitax as "ServicTaxSebi",
+            totalcharges::text as "totalchrg", case when gross < 0 then -gross end::text as "grossbillBUY", case when gross >= 0 then gross end::text as "grossbillSELL",
+            case when roundoff < 0 then -roundoff end::text as "roundoffadjustBUY", case when roundoff >= 0 then roundoff end::text as "roundoffadjustSELL",
+            case when net < 0 then -net end::text as "netBUY", case when net >= 0 then net end::text as "netSELL"
         from (select *, sum(amount) over (partition by client, product) - secsqr - secdlv sn
               from obligation_cm_trades(segment, companyid, clientsid, fordate, settno, setttype)) t
             join obligation_cm_bills(segment, companyid, clientsid, fordate, settno, setttype) b on b.client = t.client
@@ -189,7 +189,7 @@ begin
         order by 2, 1, instrument, product, seq;
     return next c0;
     open c1 for select distinct client as "ClientID", instrument as "Instrument", isin as "isin_number",
-            case when dlvqty > 0 then dlvqty end as "receivablefru", case when dlvqty < 0 then -dlvqty end as "paybletou"
+            case when dlvqty > 0 then dlvqty end::text as "receivablefru", case when dlvqty < 0 then -dlvqty end::text as "paybletou"
         from obligation_cm_trades(segment, companyid, clientsid, fordate, settno, setttype) where dlvqty <> 0 order by 1, 2;
     return next c1;
 end $$;
