@@ -1,5 +1,8 @@
 using Npgsql;
 
+// The tests share one database and the session keys a sign-in reads from it: they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BackOffice.Tests
 {
     /// <summary>Puts test rows in and reads them back through PostgreSQL, the database behind the site.</summary>

@@ -51,6 +51,8 @@ namespace BackOffice.Tests
             Assert.Equal("Normal Rolling[W]", form["ddltype"]);
             page.PostBack(form, button: "btnSave");
             Assert.Equal("Y", Db.Scalar("select Settlements_IsLocked from Master_Settlements where Settlements_ID = $1 and Settlements_Number = '2026702'", id));
+            // a locked settlement locks the trades up to its end for every later sign-in
+            Db.Execute("delete from Master_Settlements where Settlements_ID = $1", id);
         }
 
         [Fact]
