@@ -14,10 +14,3 @@ values ('Opening', '2026-04-01', 'COR0000001', 1, '2026-2027', 'BNK0000001', nul
        ('Cash_Bank', '2026-11-20', 'COR0000001', 1, '2026-2027', 'SYSTM00001', 'CLP0000002', 0, 10000, null, null, 'Margin received'),
        ('Bill', '2026-12-01', 'COR0000001', 1, '2026-2027', 'SYSTM00001', 'CLP0000002', 4000, 0, '2026240', 'D', 'Bill 2026240D');
 
--- The exchange trades (issue D's table) that Report_MissingBills reads, with the columns it reads, until that table is on main.
-create table if not exists trans_ExchangeTrades (
-    ExchangeTrades_Tradedate datetime,
-    ExchangeTrades_CompanyID varchar(10),
-    ExchangeTrades_Segment int,
-    ExchangeTrades_CustomerID varchar(10)
-);
