@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
@@ -105,16 +104,11 @@ public partial class Login : System.Web.UI.Page
     /// <summary>Runs a query with its values as parameters (name, value, name, value, ...).</summary>
     DataTable GetTable(string query, params string[] parameters)
     {
-        DataTable dt = new DataTable();
-        using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
+        SqlCommand cmd = new SqlCommand(query);
+        for (int i = 0; i + 1 < parameters.Length; i += 2)
         {
-            SqlCommand cmd = new SqlCommand(query, con);
-            for (int i = 0; i + 1 < parameters.Length; i += 2)
-            {
-                cmd.Parameters.AddWithValue(parameters[i], parameters[i + 1]);
-            }
-            new SqlDataAdapter(cmd).Fill(dt);
+            cmd.Parameters.AddWithValue(parameters[i], parameters[i + 1]);
         }
-        return dt;
+        return new DBEngine(string.Empty).FillTable(cmd);
     }
 }

@@ -1,7 +1,6 @@
 <%@ WebHandler Language="C#" Class="Lookup" %>
 // Answers the type-ahead look-ups of js/lookup.js: one "id|text" line for each match of the typed text.
 using System;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
@@ -46,14 +45,10 @@ public class Lookup : IHttpHandler, IRequiresSessionState
                 context.Response.StatusCode = 400;
                 return;
         }
-        DataTable dt = new DataTable();
-        using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
-        {
-            SqlCommand cmd = new SqlCommand(sQuery, con);
-            cmd.Parameters.AddWithValue("@q", "%" + (context.Request.QueryString["q"] ?? "") + "%");
-            cmd.Parameters.AddWithValue("@type", context.Request.QueryString["type"] ?? "");
-            new SqlDataAdapter(cmd).Fill(dt);
-        }
+        SqlCommand cmd = new SqlCommand(sQuery);
+        cmd.Parameters.AddWithValue("@q", "%" + (context.Request.QueryString["q"] ?? "") + "%");
+        cmd.Parameters.AddWithValue("@type", context.Request.QueryString["type"] ?? "");
+        DataTable dt = new DBEngine(string.Empty).FillTable(cmd);
         foreach (DataRow row in dt.Rows)
         {
             context.Response.Write(row[0].ToString().Trim() + "|" + row[1].ToString().Trim() + "\n");

@@ -53,7 +53,7 @@ public class DBEngine
     }
 
     /// <summary>The first result set, detached from its DataSet (an empty table when there is none).</summary>
-    internal DataTable FillTable(SqlCommand oCommand)
+    public DataTable FillTable(SqlCommand oCommand)
     {
         DataSet dsResult = FillDataSet(oCommand);
         if (dsResult.Tables.Count == 0)
