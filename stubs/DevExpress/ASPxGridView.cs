@@ -326,7 +326,7 @@ namespace DevExpress.Web.ASPxGridView
             get { return jsProperties; }
         }
 
-        /// <summary>A DataView RowFilter expression, applied to DataTable/DataView sources.</summary>
+        /// <summary>A DataView RowFilter expression, applied to DataTable/DataView sources; the rows shown follow the value set last.</summary>
         public string FilterExpression
         {
             get { return (string)ViewState["FilterExpression"] ?? string.Empty; }
@@ -334,6 +334,10 @@ namespace DevExpress.Web.ASPxGridView
             {
                 ViewState["FilterExpression"] = value;
                 ViewState["FilterValues"] = null;
+                if (boundSource != null)
+                {
+                    DataBind();
+                }
             }
         }
 
@@ -682,13 +686,9 @@ namespace DevExpress.Web.ASPxGridView
         {
             base.OnPreRender(e);
             DXScript.Register(this);
-        }
-
-        protected override void RenderContents(HtmlTextWriter writer)
-        {
-            // Posts the grid's own key, so that LoadPostData runs on every postback.
-            writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" value=\"\" />");
-            base.RenderContents(writer);
+            // LoadPostData runs on the next postback without a field named after the grid, which would hide
+            // the grid's client object from inline handlers.
+            Page.RegisterRequiresPostBack(this);
         }
 
         protected override void Render(HtmlTextWriter writer)
