@@ -191,8 +191,9 @@ begin
 end $$;
 
 -- Copies the client's trades of the date range from the other company and segment into the current ones, with the
--- current segment's settlement of the trade date (the other one's when it has none); trades pulled before are skipped.
-create function "PULL_OTHERTRADES"(clientid varchar, segment int, companyid varchar, fromdate datetime, todate datetime,
+-- current segment's settlement of the trade date (the other one's when it has none); trades pulled before and trades
+-- after the current company's licence expiry are skipped. An empty date is 1900-01-01, as in T-SQL.
+create function "PULL_OTHERTRADES"(clientid varchar, segment int, companyid varchar, fromdate varchar, todate varchar,
     finyear varchar, othercompanyid varchar, othersegmentid int, creatuser int) returns void language plpgsql as $$
 begin
     insert into trans_ExchangeTrades (ExchangeTrades_CompanyID, ExchangeTrades_Segment, ExchangeTrades_CustomerID,
@@ -207,7 +208,8 @@ begin
         t.ExchangeTrades_BranchID, finyear, creatuser, now()
     from trans_ExchangeTrades t left join lateral upload_settlement(segment, t.ExchangeTrades_TradeDate) s on true
     where t.ExchangeTrades_CompanyID = othercompanyid and t.ExchangeTrades_Segment = othersegmentid
-      and t.ExchangeTrades_CustomerID = clientid and t.ExchangeTrades_TradeDate::date between fromdate::date and todate::date
+      and t.ExchangeTrades_CustomerID = clientid and t.ExchangeTrades_TradeDate::date between tsql_datetime(fromdate)::date and tsql_datetime(todate)::date
+      and t.ExchangeTrades_TradeDate::date <= (select c.cmp_ExpiryDate::date from tbl_master_company c where c.cmp_internalId = companyid)
       and not exists (select 1 from trans_ExchangeTrades p where p.ExchangeTrades_CompanyID = companyid
           and p.ExchangeTrades_Segment = segment and p.ExchangeTrades_CustomerID = clientid
           and p.ExchangeTrades_TradeDate = t.ExchangeTrades_TradeDate and p.ExchangeTrades_TradeNumber = t.ExchangeTrades_TradeNumber

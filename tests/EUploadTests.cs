@@ -87,7 +87,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T8_ClientTradesArePulledFromTheLinkedSegment()
+        public void T8_ClientTradesArePulledFromTheLinkedSegment_UpToTheLicenceExpiry()
         {
             Db.Execute("delete from trans_ExchangeTrades where ExchangeTrades_CustomerID = 'CLT0000008'");
             Db.Execute("delete from CONFIG_TRADECODELINK where TradeCodeLink_CustomerId = 'CLT0000008'");
@@ -100,11 +100,12 @@ namespace BackOffice.Tests
             Db.Execute("insert into CONFIG_TRADECODELINK (TradeCodeLink_CompanyId, TradeCodeLink_CustomerId, TradeCodeLink_OtherSegmentID) values ('COR0000001', 'CLT0000008', 81)");
             Db.Execute("insert into trans_ExchangeTrades (ExchangeTrades_CompanyID, ExchangeTrades_Segment, ExchangeTrades_CustomerID, ExchangeTrades_TradeDate,"
                 + " ExchangeTrades_TradeNumber, ExchangeTrades_BuySell, ExchangeTrades_Quantity, ExchangeTrades_Price) values"
-                + " ('COT0000008', 81, 'CLT0000008', '2026-12-01', 'E8-1', 'B', 7, 10), ('COT0000008', 81, 'CLT0000008', '2026-03-31', 'E8-2', 'S', 7, 10)");
+                + " ('COT0000008', 81, 'CLT0000008', '2026-12-01', 'E8-1', 'B', 7, 10), ('COT0000008', 81, 'CLT0000008', '2026-03-31', 'E8-2', 'S', 7, 10),"
+                + " ('COT0000008', 81, 'CLT0000008', '2027-04-01', 'E8-3', 'B', 7, 10)");
             var page = new PageClient().SignIn();
             page.Get("management/frmPullOtherMarketTrades.aspx");
             Assert.Contains("Test E8[TE8UCC]", page.Html);
-            var fields = new Dictionary<string, string> { { "cmbTargetCl", "CLT0000008" }, { "dtDate", "01-04-2026" }, { "dtToDate", "31-03-2027" } };
+            var fields = new Dictionary<string, string> { { "cmbTargetCl", "CLT0000008" }, { "dtDate", "01-04-2026" }, { "dtToDate", "30-04-2027" } };
             page.PostBack(fields, eventTarget: "cmbTargetCl");
             Assert.Contains("Other E8 [NSE-CM]", page.Html);
             page.PostBack(fields, button: "btnAdd");
@@ -112,8 +113,13 @@ namespace BackOffice.Tests
             fields["cmbCompSeg"] = "81";
             page.PostBack(fields, button: "btnAdd");
             Assert.Contains("Validate();", page.Html);
-            Assert.Equal("E8-1", Db.Scalar("select string_agg(ExchangeTrades_TradeNumber, ',') from trans_ExchangeTrades where ExchangeTrades_CustomerID = 'CLT0000008'"
-                + " and ExchangeTrades_CompanyID = 'COR0000001' and ExchangeTrades_Segment = 1 and ExchangeTrades_FinYear = '2026-2027'"));
+            const string pulled = "select string_agg(ExchangeTrades_TradeNumber, ',' order by ExchangeTrades_TradeNumber) from trans_ExchangeTrades"
+                + " where ExchangeTrades_CustomerID = 'CLT0000008' and ExchangeTrades_CompanyID = 'COR0000001' and ExchangeTrades_Segment = 1 and ExchangeTrades_FinYear = '2026-2027'";
+            Assert.Equal("E8-1", Db.Scalar(pulled));
+            fields["dtDate"] = "";
+            page.PostBack(fields, button: "btnAdd");
+            Assert.Contains("Validate();", page.Html);
+            Assert.Equal("E8-1,E8-2", Db.Scalar(pulled));
         }
     }
 }
