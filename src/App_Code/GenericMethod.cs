@@ -49,7 +49,12 @@ public class GenericMethod
     /// <summary>A column of the current segment's row (Session usersegid); "" when there is none.</summary>
     private static string CurrentSegment(string sColumn)
     {
-        DataTable dtSegment = new DBEngine(null).GetCompanyExchange(null, "exch_internalId", Convert.ToString(HttpContext.Current.Session["usersegid"]));
+        string sSegmentID = Convert.ToString(HttpContext.Current.Session["usersegid"]);
+        if (sSegmentID.Length == 0)
+        {
+            return String.Empty;
+        }
+        DataTable dtSegment = new DBEngine(null).GetCompanyExchange(null, "exch_internalId", sSegmentID);
         return dtSegment.Rows.Count == 0 ? String.Empty : Convert.ToString(dtSegment.Rows[0][sColumn]);
     }
 
