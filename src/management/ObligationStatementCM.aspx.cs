@@ -1199,7 +1199,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                 CName.Text = dtClients.Rows[CurrentPage]["Name"].ToString();
                 CID.Value = dtClients.Rows[CurrentPage]["CustomerTrades_CustomerID"].ToString();
                 procedure();
-                ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + subject + "')", true);
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + subject + "');", true);
 
                 body = "";
             }
