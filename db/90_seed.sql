@@ -31,6 +31,8 @@ insert into Master_Currency (Currency_ID, Currency_Name, Currency_Symbol) values
 insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_contactId, user_branchId,
     user_lastCompany, user_lastSegement)
 values (1, 'Administrator', 'admin', 'admin', 'EMA0000001', 1, 'COR0000001', 18);
+insert into Tbl_master_Contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_branchId) values ('EMA0000001', 'Kiran', 'Desai', 1);
+insert into tbl_master_email (eml_cntId, eml_email, eml_status) values ('EMA0000001', 'kiran.desai@example.com', 'Y');
 
 -- the administrator may open every page
 insert into tbl_trans_menu (mnu_id, mnu_menulink)

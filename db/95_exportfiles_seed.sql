@@ -7,8 +7,10 @@ insert into tbl_master_groupmaster (gpm_code, gpm_description, gpm_Type) values 
 insert into tbl_trans_group (grp_contactId, grp_groupMaster)
 select c, gpm_id from tbl_master_groupmaster, unnest(array['CLX0000001', 'CLX0000002']) c where gpm_code = 'FAM1';
 
-insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement)
-values (56, 'F&O Desk', 'xts', 'xts', 1, 'COR0000001', 9);
+insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_contactId, user_branchId, user_lastCompany, user_lastSegement)
+values (56, 'F&O Desk', 'xts', 'xts', 'EMA0000056', 1, 'COR0000001', 9);
+insert into Tbl_master_Contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_branchId) values ('EMA0000056', 'Nikhil', 'Joshi', 1);
+insert into tbl_master_email (eml_cntId, eml_email, eml_status) values ('EMA0000056', 'nikhil.joshi@example.com', 'Y');
 insert into tbl_trans_access (acc_userid, acc_menuid) select 56, mnu_id from tbl_trans_menu;
 
 insert into Trans_FOTrades (FOTrades_CompanyID, FOTrades_Segment, FOTrades_CustomerID, FOTrades_TradeDate,
