@@ -45,10 +45,10 @@ create type bse_import_result as (LockMsg varchar, missingproducts refcursor, un
 -- The shared BSE cash-market trade import. layout names the comma-separated fields of a line in their order:
 -- tradeno, date (yyyy-mm-dd, dd/mm/yyyy, dd-mm-yyyy or dd-Mon-yyyy), terminal, ucc, scrip (BSE code), bs (B/BUY/1 buy,
 -- else sell), qty, rate; quotes and blanks are dropped; lines whose qty is not a number (headers) are skipped.
--- Refuses (LockMsg) a file without trades, trade dates on or before lcktradedate, after expiredate or without a
--- settlement; otherwise replaces the company segment's trades of the same date and trade number and answers: trade
--- dates with unknown products, unknown client UCCs, the summary per settlement (net = buy - sell), unknown terminals,
--- the trade date.
+-- Refuses (LockMsg) trade dates on or before lcktradedate, after expiredate or without a settlement; otherwise
+-- replaces the company segment's trades of the same date and trade number and answers: trade dates with unknown
+-- products, unknown client UCCs, the summary per settlement (net = buy - sell), unknown terminals, the trade date.
+-- A file without trades gives an empty summary.
 create function bse_import(layout varchar, modifyuser varchar, excsegmt int, filepath varchar, companyid varchar,
     lcktradedate date, expiredate date) returns bse_import_result language plpgsql as $$
 declare
