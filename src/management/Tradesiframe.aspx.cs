@@ -22,6 +22,8 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     private String[] srrd = new String[4];
     private String[] yy1 = new String[4];
     private string OutPut, UploadPath;
+    // The name an upload is saved under, chosen here, not by the client; one per request.
+    private string SaveName = Guid.NewGuid().ToString("N") + ".csv";
     Converter oconverter = new Converter();
     DataTable dt1 = new DataTable();
     string stringdate = "";
@@ -41,15 +43,21 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string path = "";
         try
         {
+            if (!OFDSelectFile.HasFile)
+            {
+                importstatus.Text = "No File Selected!";
+                return;
+            }
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
 
             FFIXCSV = new FileInfo(UploadPath);
 
@@ -176,17 +184,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                         BSEOtherTradeImport();
                     }
                 }
-
-                if (System.IO.File.Exists(UploadPath))
-                {
-                    System.IO.File.Delete(UploadPath);
-                }
-
-                if (System.IO.File.Exists(path))
-                {
-                    System.IO.File.Delete(path);
-                }
-
             }
 
 
@@ -197,6 +194,18 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             importstatus.Text = HttpUtility.HtmlEncode(ex.Message.ToString()) + "<br>";
             importstatus.Text += "Error importing. Please try again";
         }
+        finally
+        {
+            if (System.IO.File.Exists(UploadPath))
+            {
+                System.IO.File.Delete(UploadPath);
+            }
+
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
+        }
     }
     public void CSE_BSEImport()
     {
@@ -206,10 +215,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -293,10 +302,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -380,10 +389,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -467,10 +476,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -553,10 +562,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -640,10 +649,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -727,10 +736,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -813,10 +822,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -899,10 +908,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
             FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -986,10 +995,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
         string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
         string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
         System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
         FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -1074,10 +1083,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
         string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
         string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
         System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
         FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -1161,10 +1170,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
         string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
         string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
         System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
         FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -1243,10 +1252,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
         string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
         string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
         System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
         FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -1325,10 +1334,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
         string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
         string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
         System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
         FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -1406,10 +1415,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
         string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
         string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
         System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
         FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -1488,10 +1497,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
         string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
         string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ddd);
+        UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
         System.IO.FileInfo FICSV = new FileInfo(UploadPath);
-        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ddd);
+        string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
         FFIXCSV = new FileInfo(UploadPath);
 
 
@@ -1726,8 +1735,12 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     }
     protected void btnYes_Click(object sender, EventArgs e)
     {
+        importstatus.Text = "";
         ImportBSEScrip();
-        importstatus.Text = "Data Updated Successfully";
+        if (importstatus.Text == "")
+        {
+            importstatus.Text = "Data Updated Successfully";
+        }
 
         lblYesNo.Text = "";
         trYesNo.Style["display"] = "none";
@@ -1809,6 +1822,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
         catch (Exception ex)
         {
+            importstatus.Text += HttpUtility.HtmlEncode(ex.Message) + "<br>";
         }
     }
     protected void btnRemove_Click(object sender, EventArgs e)
