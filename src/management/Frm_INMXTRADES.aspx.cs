@@ -54,7 +54,7 @@ public partial class management_Frm_INMXTRADES : System.Web.UI.Page
 
             string ext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string f = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string filename = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string filename = Guid.NewGuid().ToString("N") + ".csv";
             if (!OFDSelectFile.HasFile || Session["userid"] == null)
             {
                 return;
@@ -62,7 +62,7 @@ public partial class management_Frm_INMXTRADES : System.Web.UI.Page
             path = Server.MapPath((ConfigurationManager.AppSettings["SaveCSV"].ToString()) + filename);
             OFDSelectFile.PostedFile.SaveAs(path);
             FileInfo FFIXCSV = new FileInfo(path);
-            String UploadPath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], filename);
+            UploadPath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], filename);
             FFIXCSV = new FileInfo(path);
             File.Copy(path, UploadPath, true);
             if (OFDSelectFile.HasFile)
@@ -119,20 +119,25 @@ public partial class management_Frm_INMXTRADES : System.Web.UI.Page
                             }
                         }
                     }
-
-                    if (System.IO.File.Exists(path))
-                    {
-                        System.IO.File.Delete(path);
-                    }
-                    if (System.IO.File.Exists(UploadPath))
-                    {
-                        System.IO.File.Delete(UploadPath);
-                    }
                 }
             }
 
         }
-        catch (Exception ex) { }
+        catch (Exception ex)
+        {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript20", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
+            if (System.IO.File.Exists(UploadPath))
+            {
+                System.IO.File.Delete(UploadPath);
+            }
+        }
     }
     public void ClearArray()
     {
