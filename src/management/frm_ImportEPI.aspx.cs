@@ -16,12 +16,12 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
     DataTable dt1 = new DataTable();
     string FilePath = "";
     DBEngine oDBEngine = new DBEngine(string.Empty);
-    static string path = string.Empty;
-    static string path1 = string.Empty;
-    static string FileName = string.Empty;
-    static string s = string.Empty;
-    static string time = string.Empty;
-    static string cannotParse = string.Empty;
+    string path = string.Empty;
+    string path1 = string.Empty;
+    string FileName = string.Empty;
+    string s = string.Empty;
+    string time = string.Empty;
+    string cannotParse = string.Empty;
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
@@ -51,6 +51,7 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string AttachmntSavePath = string.Empty;
         try
         {
             if (MarketStatsSelectFile.FileContent.Length != 0)
@@ -64,9 +65,9 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
                 TransctionDescription oTransctionDescription = new TransctionDescription();
 
                 FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
-                FileName = System.IO.Path.GetFileName(FilePath);
+                FileName = Guid.NewGuid().ToString("N") + ".csv";
                 hdfname.Value = FileName;
-                string AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
                 MarketStatsSelectFile.PostedFile.SaveAs(AttachmntSavePath);
                 FileInfo FIM = new System.IO.FileInfo(AttachmntSavePath);
                 path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
@@ -87,14 +88,6 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
                 InputValue[2] = Session["userid"].ToString();
                 InputValue[3] = path.ToString().Trim();                
                 SQLProcedures.SelectProcedureArr("[Import_NSECM_EPI]", InputName, InputType, InputValue);
-                if (System.IO.File.Exists(AttachmntSavePath))
-                {
-                    System.IO.File.Delete(AttachmntSavePath);
-                }
-                if (System.IO.File.Exists(path))
-                {
-                    System.IO.File.Delete(path);
-                }
                 this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('File Imported Successfully!');</script>");
             }
             else
@@ -104,6 +97,18 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(AttachmntSavePath))
+            {
+                System.IO.File.Delete(AttachmntSavePath);
+            }
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
         }
     }
 
@@ -119,6 +124,11 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
         string filepath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
         if (System.IO.File.Exists(filepath))
         {
+            if (MarketStatsSelectFile.FileContent.Length == 0)
+            {
+                this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
+                return;
+            }
             System.IO.File.Delete(filepath);
             path = string.Empty;
             path1 = string.Empty;
@@ -129,28 +139,42 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
             TransctionDescription oTransctionDescription = new TransctionDescription();
             FileName = System.IO.Path.GetFileName(hdfname.Value);
             string AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
-            MarketStatsSelectFile.PostedFile.SaveAs(AttachmntSavePath);
-            FileInfo FIM = new System.IO.FileInfo(AttachmntSavePath);
-            path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-            FIICXCSV = new System.IO.FileInfo(AttachmntSavePath);
-            System.IO.File.Copy(AttachmntSavePath, path, true);
-            ClearArray();
-            DBEngine dbengine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-            InputName[0] = "COMPANY_ID";
-            InputName[1] = "SegmentId";
-            InputName[2] = "ModifyUser";
-            InputName[3] = "FilePath";
-            InputType[0] = "V";
-            InputType[1] = "I";
-            InputType[2] = "I";
-            InputType[3] = "V";
-            InputValue[0] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
-            InputValue[1] = HttpContext.Current.Session["usersegid"].ToString().Trim();
-            InputValue[2] = Session["userid"].ToString();
-            InputValue[3] = path.ToString().Trim();
-            SQLProcedures.SelectProcedureArr("[Import_NSECM_EPI]", InputName, InputType, InputValue);
-            trYesNo.Visible = false;
-            this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
+            try
+            {
+                MarketStatsSelectFile.PostedFile.SaveAs(AttachmntSavePath);
+                FileInfo FIM = new System.IO.FileInfo(AttachmntSavePath);
+                path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+                FIICXCSV = new System.IO.FileInfo(AttachmntSavePath);
+                System.IO.File.Copy(AttachmntSavePath, path, true);
+                ClearArray();
+                DBEngine dbengine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+                InputName[0] = "COMPANY_ID";
+                InputName[1] = "SegmentId";
+                InputName[2] = "ModifyUser";
+                InputName[3] = "FilePath";
+                InputType[0] = "V";
+                InputType[1] = "I";
+                InputType[2] = "I";
+                InputType[3] = "V";
+                InputValue[0] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
+                InputValue[1] = HttpContext.Current.Session["usersegid"].ToString().Trim();
+                InputValue[2] = Session["userid"].ToString();
+                InputValue[3] = path.ToString().Trim();
+                SQLProcedures.SelectProcedureArr("[Import_NSECM_EPI]", InputName, InputType, InputValue);
+                trYesNo.Visible = false;
+                this.Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
+            }
+            finally
+            {
+                if (System.IO.File.Exists(AttachmntSavePath))
+                {
+                    System.IO.File.Delete(AttachmntSavePath);
+                }
+                if (System.IO.File.Exists(path))
+                {
+                    System.IO.File.Delete(path);
+                }
+            }
         }
     }
     protected void btnNo_Click(object sender, EventArgs e)
