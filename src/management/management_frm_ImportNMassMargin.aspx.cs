@@ -35,17 +35,18 @@ public partial class management_frm_ImportNMassMargin : System.Web.UI.Page, IReq
     protected void BtnSave_Click(object sender, EventArgs e)
     {
         string fullFileName = string.Empty;
+        string sqlFileName = string.Empty;
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
         try
         {
             string fileExtension = Path.GetExtension(OFDSelectFile.FileName);
             string FileLocation = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string FileName = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string FileName = Guid.NewGuid().ToString("N") + ".csv";
             fullFileName = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             OFDSelectFile.PostedFile.SaveAs(fullFileName);
             System.IO.FileInfo file = new System.IO.FileInfo(fullFileName);
-            string sqlFileName = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            sqlFileName = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
             System.IO.FileInfo copiedSQLfile = new System.IO.FileInfo(fullFileName);
             String[] strData = new String[4];
             File.Copy(fullFileName, sqlFileName, true);
@@ -72,7 +73,7 @@ public partial class management_frm_ImportNMassMargin : System.Web.UI.Page, IReq
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", (Session["UserSegID"].ToString() + "~GS_DEBUGSTATE")) == 1)
                     {
                         string localPath = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
-                        string FilePath = "../ExportFiles/ServerDebugging/Import_BerkeleyTrades" + localPath + ".txt";
+                        string FilePath = "../ExportFiles/ServerDebugging/Import_NMass_Margin" + localPath + ".txt";
                         oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(strData, "Import_NMass_Margin"), FilePath, false);
                     }
                     if (dsimport.Tables.Count > 0)
@@ -92,19 +93,23 @@ public partial class management_frm_ImportNMassMargin : System.Web.UI.Page, IReq
                         }
                     }
                 }
-                if (System.IO.File.Exists(fullFileName))
-                {
-                    System.IO.File.Delete(fullFileName);
-                }
-                if (System.IO.File.Exists(sqlFileName))
-                {
-                    System.IO.File.Delete(sqlFileName);
-                }
-
             }
         }
         catch (Exception e1)
         {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript20", "<script language='javascript'>alert("
+               + HttpUtility.JavaScriptStringEncode(e1.Message, true) + ");</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(fullFileName))
+            {
+                System.IO.File.Delete(fullFileName);
+            }
+            if (System.IO.File.Exists(sqlFileName))
+            {
+                System.IO.File.Delete(sqlFileName);
+            }
         }
     }
 }
