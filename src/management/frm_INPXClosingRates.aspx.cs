@@ -108,7 +108,7 @@ public partial class management_frm_INPXClosingRates : System.Web.UI.Page
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~GS_DEBUGSTATE") == 1)
                     {
                         string strDate = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
-                        string FilePath = @"../ExportFiles/ServerDebugging/Import_EDF_Trades" + strDate + ".txt";
+                        string FilePath = @"../ExportFiles/ServerDebugging/Import_INPXClosingRates" + strDate + ".txt";
                         oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ProcParams, "Import_INPXClosingRates"), FilePath, false);
                     }
 
@@ -119,7 +119,7 @@ public partial class management_frm_INPXClosingRates : System.Web.UI.Page
                         // Only the first column of the first row is shown, as a browser alert.
                         if (dsSucount.Tables[0].Rows.Count > 0)
                         {
-                            Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('" + dsSucount.Tables[0].Rows[0][0].ToString() + "');</script>");
+                            Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(dsSucount.Tables[0].Rows[0][0].ToString()) + "');</script>");
                         }
                         // Rows here are products the import could not match, and HideShowGrid('1')
                         // makes the grid visible.
@@ -136,7 +136,9 @@ public partial class management_frm_INPXClosingRates : System.Web.UI.Page
         }
 
         catch (Exception ex)
-        { }
+        {
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript20", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
         finally
         {
             // Runs whether the import succeeds or throws, so neither saved copy stays on disk

@@ -115,7 +115,7 @@ public partial class management_frm_KGIClosingRates : System.Web.UI.Page
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~GS_DEBUGSTATE") == 1)
                     {
                         string strDate = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
-                        string FilePath = @"../ExportFiles/ServerDebugging/Import_EDF_Trades" + strDate + ".txt";
+                        string FilePath = @"../ExportFiles/ServerDebugging/Import_INKXClosingRates" + strDate + ".txt";
                         oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ProcParams, "Import_INKXClosingRates"), FilePath, false);
                     }
 
@@ -126,7 +126,7 @@ public partial class management_frm_KGIClosingRates : System.Web.UI.Page
                         if (dsSucount.Tables[0].Rows.Count > 0)
                         {
                             // The message is the first column of the first row of the first table.
-                            Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('" + dsSucount.Tables[0].Rows[0][0].ToString() + "');</script>");
+                            Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(dsSucount.Tables[0].Rows[0][0].ToString()) + "');</script>");
                         }
                         // A second table with rows lists unmatched products; HideShowGrid('1')
                         // shows the grid.
@@ -142,7 +142,9 @@ public partial class management_frm_KGIClosingRates : System.Web.UI.Page
             }
         }
         catch (Exception ex)
-        { }
+        {
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript20", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
         finally
         {
             // Executes after success or failure so neither uploaded copy is left on disk.
