@@ -15,6 +15,7 @@ public partial class management_frmPullOtherMarketTrades : System.Web.UI.Page
 		if (HttpContext.Current.Session["userid"] == null)
 		{
 			Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+			return;
 		}
 		Page.ClientScript.RegisterStartupScript(this.GetType(), "height44", "<script>height();</script>");
 		dtDate.EditFormatString = oconverter.GetDateFormat("Date");
