@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using Xunit;
 
@@ -84,6 +86,36 @@ namespace BackOffice.Tests
             Assert.Contains("E7MISSING", page.Html);
             Assert.Equal(1, Count("Trans_ScripMargin join Master_Products on Products_ID = ScripMargin_ProductID where Products_ShortName = 'E7SYM'"
                 + " and ScripMargin_CompanyID = 'COR0000001' and ScripMargin_AppMargin = 16"));
+        }
+
+        // A file with a value that is not a number: the import fails, the user is told why, and neither copy of the upload
+        // (the web folder's, the database server's) is left behind.
+        [Theory]
+        [InlineData("Frm_INMXTRADES.aspx", "OFDSelectFile", "01-12-2026,E3-9,O1,TE3UCC,T1,E3SYM,B,x10,101.5\n", null)]
+        [InlineData("frm_ImportEPI.aspx", "MarketStatsSelectFile", "2026904,D,TE4UCC,E4SYM,x25\n", null)]
+        [InlineData("frm_INPXClosingRates.aspx", "OFDSelectFile", "11-12-2026,E5SYM,x250\n", null)]
+        [InlineData("frm_KGIClosingRates.aspx", "OFDSelectFile", "11-12-2026,E6SYM,x42\n", null)]
+        [InlineData("management_frm_ImportNMassMargin.aspx", "OFDSelectFile", "11-12-2026,E7SYM,x12.5,3.5,16\n", null)]
+        [InlineData("Tradesiframe.aspx", "OFDSelectFile", "T1,P1,x10,10,06/07/2026,U1,B,N1\n", "2")]
+        public void T1_T7_FailedImportIsReportedAndLeavesNoCopy(string page, string field, string text, string format)
+        {
+            string webFolder = Path.Combine(AppContext.BaseDirectory, "../../../../src/ExportFiles/Upload");
+            int copies = Directory.GetFiles(webFolder).Length + Directory.GetFiles("/tmp/backoffice/sqlfiles").Length;
+            var client = new PageClient().SignIn();
+            client.Get("management/" + page);
+            client.PostBack(format == null ? null : new Dictionary<string, string> { { "ddlFileList", format } }, button: "BtnSave",
+                files: new Dictionary<string, (string, byte[])> { { field, (page + ".csv", Encoding.ASCII.GetBytes(text)) } });
+            Assert.Contains("invalid input syntax for type numeric", client.Html);
+            Assert.Equal(copies, Directory.GetFiles(webFolder).Length + Directory.GetFiles("/tmp/backoffice/sqlfiles").Length);
+        }
+
+        [Fact]
+        public void T8_PullPageWithoutSessionSignsOff()
+        {
+            var page = new PageClient();
+            page.Get("management/frmPullOtherMarketTrades.aspx");
+            Assert.Equal(200, (int)page.Response.StatusCode);
+            Assert.Contains("SignOff();", page.Html);
         }
 
         [Fact]
