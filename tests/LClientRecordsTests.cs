@@ -67,5 +67,24 @@ namespace BackOffice.Tests
             Assert.DoesNotContain("L Bank", page.Html);
             Assert.Equal(0L, Db.Scalar("select count(*) from Trans_PledgedStocks where PledgedStocks_CustomerID = 'CLL4000001'"));
         }
+
+        [Fact]
+        public void R4_PostbackWithoutRightIsRefused()
+        {
+            Db.Execute("delete from tbl_trans_access where acc_userid = 923; delete from tbl_master_user where user_id = 923");
+            Db.Execute("insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) "
+                + "values (923, 'No pledge right', 'nopledge', 'nopledge', 1, 'COR0000001', 18)");
+            var admin = new PageClient().SignIn();
+            admin.Get("management/PledgeEntry.aspx");
+            var page = new PageClient().SignIn("nopledge", "nopledge");
+            page.Get("management/PledgeEntry.aspx");
+            Assert.Equal(403, (int)page.Response.StatusCode);
+            var form = PageClient.HiddenFields(admin.Html);
+            form["txtClient"] = "Arjun Mehta";
+            form["txtClient_hidden"] = "CLX0000001";
+            page.PostBack(form, button: "BtnExcel");
+            Assert.Equal(403, (int)page.Response.StatusCode);
+            Assert.DoesNotContain("Pledged Portfolio Stocks", page.Html);
+        }
     }
 }

@@ -19,11 +19,8 @@ public partial class management_GeneratePayout_CM : System.Web.UI.Page,System.We
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            string url = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(url);
-        }
+        string url = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(url);
     }
 
     GenericMethod oGenericMethod;

@@ -26,15 +26,12 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            GenericMethod gn = new GenericMethod();
-            String filename = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(filename);
-            String[] test = new string[1];
-            gn.PageInitializer(GenericMethod.WhichCall.AppearanceForAll, test);
-            gn.PageInitializer(GenericMethod.WhichCall.AppearanceForPermission, test);
-        }
+        GenericMethod gn = new GenericMethod();
+        String filename = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(filename);
+        String[] test = new string[1];
+        gn.PageInitializer(GenericMethod.WhichCall.AppearanceForAll, test);
+        gn.PageInitializer(GenericMethod.WhichCall.AppearanceForPermission, test);
     }
 
     /// <summary>

@@ -38,12 +38,9 @@ public partial class management_PledgeEntry : System.Web.UI.Page, System.Web.Ses
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        // The access check runs on the first request only, and postbacks skip it.
-        if (!IsPostBack)
-        {
-            String path = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(path);
-        }
+        // The access check runs on every request, postbacks included.
+        String path = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(path);
     }
     protected void Page_Load(object sender, System.EventArgs e)
     {

@@ -42,12 +42,9 @@ public partial class management_customfiles : System.Web.UI.Page
     Converter oconverter = new Converter();
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            String path;
-            path = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(path);
-        }
+        String path;
+        path = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(path);
     }
     /// <summary>
     /// Holds the stored procedure's result sets between procedure and filegenerate; each request

@@ -1,6 +1,6 @@
 /*
  * Uploads a closing-rates CSV and hands it to the Import_INPXClosingRates stored procedure, then
- * reports what the procedure returns. Page access is checked on the first request, before
+ * reports what the procedure returns. Page access is checked on every request, before
  * Page_Load queues the client scripts. On the button click the upload is written under a fresh
  * name, copied to a second folder whose path goes to the procedure, and both copies are deleted in
  * the finally block. The first result table supplies an alert message, and rows in the second
@@ -26,11 +26,8 @@ public partial class management_frm_INPXClosingRates : System.Web.UI.Page
     private GenericMethod oGenericMethod;
     protected void Page_PreInit(object sender, EventArgs e)
     {
-            if (!IsPostBack)
-            {
-                string PageURL = System.Web.HttpContext.Current.Request.Url.ToString();
-                oDBEngine.Call_CheckPageaccessebility(PageURL);
-            }
+        string PageURL = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(PageURL);
     }
     private string FilePath = "";
     /// <summary>

@@ -25,11 +25,8 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            string path = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(path);
-        }
+        string path = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(path);
     }
     protected void Page_Load(object sender, EventArgs e)
     {

@@ -1,6 +1,6 @@
 /*
  * Takes an uploaded closing-rates CSV and runs the Import_INKXClosingRates stored procedure on it,
- * passing the module name INKXClosingRates. Page_PreInit checks access once per first request, and
+ * passing the module name INKXClosingRates. Page_PreInit checks access on every request, and
  * Page_Load always queues PageLoad, adding SignOff when the session has no user. The click handler
  * stores the upload, copies it to the folder named by SaveCSVsql, and removes both files in the
  * finally block. The procedure's first table gives the alert text, and its second table fills the
@@ -30,12 +30,9 @@ public partial class management_frm_KGIClosingRates : System.Web.UI.Page
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        // Runs only on the first request, not on postbacks such as the upload click.
-        if (!IsPostBack)
-        {
-            string PageURL = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(PageURL);
-        }
+        // Runs on every request, postbacks such as the upload click included.
+        string PageURL = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(PageURL);
     }
     protected void Page_Load(object sender, EventArgs e)
     {

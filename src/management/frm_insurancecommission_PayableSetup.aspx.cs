@@ -19,11 +19,8 @@ public partial class management_frm_insurancecommission_PayableSetup : System.We
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            String sURLPath = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(sURLPath);
-        }
+        String sURLPath = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(sURLPath);
     }
 
     protected void Page_Load(object sender, EventArgs e)

@@ -20,11 +20,8 @@ public partial class management_frm_ImportNMassMargin : System.Web.UI.Page, IReq
     DBEngine oDBEngine = new DBEngine(string.Empty);
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            string qs1 = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(qs1);
-        }
+        string qs1 = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(qs1);
     }
     protected void Page_Load(object sender, EventArgs e)
     {
