@@ -46,11 +46,14 @@ namespace BackOffice.Tests
             var id = Db.Scalar("select Settlements_ID from Master_Settlements where Settlements_Number = '2026701' and Settlements_TypeSuffix = 'W' "
                 + "and Settlements_Type = 'Normal Rolling' and Settlements_ExchangeSegmentID = 4 and Settlements_StartDateTime = '2026-12-14'");
 
+            // another user edits it: the creator stays, the editor is the last modifier
+            Db.Execute("update Master_Settlements set Settlements_CreateUser = 56 where Settlements_ID = $1", id);
             page.Get("management/calendar.aspx?id=" + id);
             var form = Form(page.Html, "txtnumber", "2026702", "chklock", "on");
             Assert.Equal("Normal Rolling[W]", form["ddltype"]);
             page.PostBack(form, button: "btnSave");
-            Assert.Equal("Y", Db.Scalar("select Settlements_IsLocked from Master_Settlements where Settlements_ID = $1 and Settlements_Number = '2026702'", id));
+            Assert.Equal("Y", Db.Scalar("select Settlements_IsLocked from Master_Settlements where Settlements_ID = $1 and Settlements_Number = '2026702' "
+                + "and Settlements_CreateUser = 56 and Settlements_LastModifyUser = 1", id));
             // a locked settlement locks the trades up to its end for every later sign-in
             Db.Execute("delete from Master_Settlements where Settlements_ID = $1", id);
         }
@@ -66,6 +69,56 @@ namespace BackOffice.Tests
             page.PostBack(Form(page.Html, "ddltype", "Normal Rolling[W]", "txtnumber", "2026711"), button: "btnSave");
             Assert.Contains("Number And Type Combination Alredy Exists", page.Html);
             Assert.Equal(1L, Db.Scalar("select count(*) from Master_Settlements where Settlements_Number = '2026711'"));
+        }
+
+        [Theory]
+        [InlineData("admin", 4, "Normal Rolling(T+1) ", "M", "Normal Rolling(T+1) [M]")]
+        [InlineData("admin", 4, "Trade For Trade(T+1) ", "N", "Trade For Trade(T+1) [N]")]
+        [InlineData("nsecash", 1, "TFT Auction/BuyBack", "X", "TFT Auction/BuyBack[X]")]
+        [InlineData("nsecash", 1, "Normal Rolling(T+0) ", "5", "Normal Rolling(T+0) [5]")]
+        public void C1_EditShowsAndKeepsTheStoredType(string user, int segment, string type, string suffix, string shown)
+        {
+            Db.Execute("delete from Master_Settlements where Settlements_Number = '2026731'");
+            Db.Execute("delete from tbl_trans_access where acc_userid = 922; delete from tbl_master_user where user_id = 922");
+            Db.Execute("insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) "
+                + "values (922, 'NSE cash desk', 'nsecash', 'nsecash', 1, 'COR0000001', 7)");
+            Db.Execute("insert into tbl_trans_access (acc_userid, acc_menuid) select 922, mnu_id from tbl_trans_menu");
+            var id = Db.Scalar("insert into Master_Settlements (Settlements_ExchangeSegmentID, Settlements_FinYear, Settlements_Type, Settlements_Number, "
+                + "Settlements_TypeSuffix, Settlements_StartDateTime, Settlements_EndDateTime, Settlements_FundsPayin, Settlements_FundsPayout, "
+                + "Settlements_DeliveryPayin, Settlements_DeliveryPayout, Settlements_CustConfirmDate) values ($1, '2026-2027', $2, '2026731', $3, "
+                + "'2026-12-21', '2026-12-21', '2026-12-22', '2026-12-22', '2026-12-22', '2026-12-22', '2026-12-22') returning Settlements_ID", segment, type, suffix);
+            var page = new PageClient().SignIn(user, user);
+            page.Get("management/calendar.aspx?id=" + id);
+            var form = Form(page.Html);
+            page.PostBack(form, button: "btnSave");
+            var saved = Db.Scalar("select Settlements_Type || '|' || Settlements_TypeSuffix from Master_Settlements where Settlements_ID = $1", id);
+            Db.Execute("delete from Master_Settlements where Settlements_ID = $1", id);
+            Assert.Equal(shown, form["ddltype"]);
+            Assert.Equal(type + "|" + suffix, saved);
+        }
+
+        [Fact]
+        public void C1_FailedAddIsReportedAndTheWindowStaysOpen()
+        {
+            // the next number after 9999999 does not fit the number column, so the add of an empty number fails
+            Db.Execute("delete from Master_Settlements where Settlements_Number = '9999999'");
+            Db.Execute("insert into Master_Settlements (Settlements_ExchangeSegmentID, Settlements_FinYear, Settlements_Type, Settlements_Number, "
+                + "Settlements_TypeSuffix) values (4, '2026-2027', 'ITP SME Segment', '9999999', 'I')");
+            var page = new PageClient().SignIn();
+            page.Get("management/calendar.aspx?id=ADD/18");
+            page.PostBack(Form(page.Html, "ddltype", "ITP SME Segment[I]", "txtnumber", ""), button: "btnSave");
+            Db.Execute("delete from Master_Settlements where Settlements_Number = '9999999'");
+            Assert.Contains("<script language='javascript'>alert(\"", page.Html);
+            Assert.DoesNotContain("editwin.close()", page.Html);
+        }
+
+        [Fact]
+        public void C1_ExpiredSessionSignsOff()
+        {
+            var page = new PageClient();
+            page.Get("management/calendar.aspx?id=ADD/18");
+            Assert.Equal(200, (int)page.Response.StatusCode);
+            Assert.Contains("SignOff();", page.Html);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
     protected void Page_Load(object sender, EventArgs e)
     {
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript", "<script>PageLoad()</script>");
-        if (!IsPostBack)
+        if (!IsPostBack && HttpContext.Current.Session["userid"] != null)
         {
             DataTable dtall = oDBEngine.GetCompanyDetail(Session["ExchangeSegmentID"].ToString(), true);
             string dtexchid = dtall.Rows[0]["Exch_SegmentID"].ToString();
@@ -65,6 +65,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
         if (HttpContext.Current.Session["userid"] == null)
         {
             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
         if (!IsPostBack)
         {
@@ -137,7 +138,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             }
             else if (ar1 == "18")
             {
-                string[,] strType = new string[14, 2];
+                string[,] strType = new string[13, 2];
                 strType[0, 0] = "Normal Rolling Auction[D]";
                 strType[0, 1] = "Normal Rolling Auction[D]";
                 strType[1, 0] = "Normal Rolling[W]";
@@ -243,7 +244,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             }
             else if (strsegment == "18")
             {
-                string[,] strType = new string[11, 2];
+                string[,] strType = new string[13, 2];
                 strType[0, 0] = "Normal Rolling Auction[D]";
                 strType[0, 1] = "Normal Rolling Auction[D]";
                 strType[1, 0] = "Normal Rolling[W]";
@@ -266,6 +267,10 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
                 strType[9, 1] = "OFS2[P]";
                 strType[10, 0] = "BuyBack[B]";
                 strType[10, 1] = "BuyBack[B]";
+                strType[11, 0] = "Normal Rolling(T+1) [M]";
+                strType[11, 1] = "Normal Rolling(T+1) [M]";
+                strType[12, 0] = "Trade For Trade(T+1) [N]";
+                strType[12, 1] = "Trade For Trade(T+1) [N]";
                 oDBEngine.AddDataToDropDownListToAspx(strType, ddltype, false);
             }
             else if (strsegment == "26")
@@ -356,6 +361,14 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             {
                 ddltype.Value = "BuyBack[B]";
             }
+            else if (strDetails[0, 0].ToString().Trim() == "Normal Rolling(T+1)")
+            {
+                ddltype.Value = "Normal Rolling(T+1) [M]";
+            }
+            else if (strDetails[0, 0].ToString().Trim() == "Trade For Trade(T+1)")
+            {
+                ddltype.Value = "Trade For Trade(T+1) [N]";
+            }
         }
         else if (strsegment == "26")
         {
@@ -422,7 +435,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             {
                 ddltype.Value = "Trade For Trade - Rolling[W]";
             }
-            else if (strDetails[0, 0].ToString().Trim() == "TFT Auction")
+            else if (strDetails[0, 0].ToString().Trim() == "TFT Auction/BuyBack")
             {
                 ddltype.Value = "TFT Auction/BuyBack[X]";
             }
@@ -465,6 +478,10 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             else if (strDetails[0, 0].ToString().Trim() == "Normal Rolling(T+1)")
             {
                 ddltype.Value = "Normal Rolling(T+1) [M]";
+            }
+            else if (strDetails[0, 0].ToString().Trim() == "Normal Rolling(T+0)")
+            {
+                ddltype.Value = "Normal Rolling(T+0) [5]";
             }
             else
             {
@@ -611,7 +628,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             }
             string typeName = arrobj[0].Replace("'", "''");
             string typeSuffix = a3[0].Replace("'", "''");
-            string upQuery = "Settlements_ExchangeSegmentID='" + segid + "',Settlements_Type='" + typeName + "',Settlements_Number='" + txtnumber.Text.Replace("'", "''") + "',Settlements_TypeSuffix='" + typeSuffix + "',Settlements_StartDateTime='" + Dateedit.Value + "',Settlements_EndDateTime='" + Dateendedit.Value + "',Settlements_FundsPayin='" + Datepayinedit.Value + "',Settlements_FundsPayout='" + Datepayoutedit.Value + "',Settlements_DeliveryPayin='" + Datedelpayinedit.Value + "',Settlements_DeliveryPayout='" + Datedelpayoutedit.Value + "',Settlements_CustConfirmDate='" + Dateconfedit.Value + "',Settlements_CreateUser=" + createuser + ",Settlements_LastModifyUser='" + lastmodifyuser + "',Settlements_LastModifyDateTime='" + modifydate + "',Settlements_IsLocked='" + strlock + "'";
+            string upQuery = "Settlements_ExchangeSegmentID='" + segid + "',Settlements_Type='" + typeName + "',Settlements_Number='" + txtnumber.Text.Replace("'", "''") + "',Settlements_TypeSuffix='" + typeSuffix + "',Settlements_StartDateTime='" + Dateedit.Value + "',Settlements_EndDateTime='" + Dateendedit.Value + "',Settlements_FundsPayin='" + Datepayinedit.Value + "',Settlements_FundsPayout='" + Datepayoutedit.Value + "',Settlements_DeliveryPayin='" + Datedelpayinedit.Value + "',Settlements_DeliveryPayout='" + Datedelpayoutedit.Value + "',Settlements_CustConfirmDate='" + Dateconfedit.Value + "',Settlements_LastModifyUser='" + lastmodifyuser + "',Settlements_LastModifyDateTime='" + modifydate + "',Settlements_IsLocked='" + strlock + "'";
             string[,] typenumber = oDBEngine.GetFieldValue("Master_Settlements", "Settlements_Number", "Settlements_ID !=" + int.Parse(HttpContext.Current.Session["KeyVal"].ToString()) + " and Settlements_TypeSuffix='" + typeSuffix + "'", 1);
             for (int k = 0; k < typenumber.Length; k++)
             {
@@ -625,13 +642,14 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
         }
         else
         {
+            SqlConnection con = null;
             try
             {
                 string strsegid = HttpContext.Current.Session["userlastsegment"].ToString();
                 createdate = oDBEngine.GetDate().ToString();
                 Session["cdate"] = createdate;
                 String conString = System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"];
-                SqlConnection con = new SqlConnection(conString);
+                con = new SqlConnection(conString);
                 con.Open();
                 SqlCommand cmd = new SqlCommand("SettlementInsert", con);
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -746,8 +764,18 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
                     }
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                this.Page.ClientScript.RegisterStartupScript(GetType(), "JScriptErr", "<script language='javascript'>alert(" + HttpUtility.JavaScriptStringEncode(ex.Message, true) + ");</script>");
+                return;
+            }
+            finally
+            {
+                if (con != null)
+                {
+                    con.Close();
+                }
+            }
         }
         if (Request.QueryString["OpenSettlementForYear"] == null)
         {
