@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -173,6 +174,27 @@ namespace BackOffice.Tests
             page.PostBack(Form(page.Html, "ddlProductType", "O", "TxtFeeRate", "1", "dtFrom", "2026-10-01"), button: "Button1");
             Assert.Contains("ALERT('')", page.Html);
             Assert.Equal(1L, Db.Scalar("select count(*) from Config_ClearingFee where ClearingFee_ProductType = 'O'"));
+        }
+
+        [Fact]
+        public void C2_UnreadableFeeRateIsReported()
+        {
+            Db.Execute("delete from Config_ClearingFee where ClearingFee_BillNarration = 'F rate'");
+            var page = new PageClient().SignIn();
+            page.Get("management/ClearingTax.aspx?id=ADD");
+            var fields = new[] { "TxtNarration", "F rate", "ddlProductType", "F", "dtFrom", "2026-09-07", "TxtFeeRate" };
+            page.PostBack(Form(page.Html, fields.Append("1.2.5").ToArray()), button: "Button1");
+            Assert.Contains("<script language='javascript'>alert(\"", page.Html);
+            Assert.DoesNotContain("<script>winclose();</script>", page.Html);
+            page.Get("management/ClearingTax.aspx?id=ADD");
+            page.PostBack(Form(page.Html, fields.Append("0.2").ToArray()), button: "Button1");
+            var id = Db.Scalar("select ClearingFee_ID from Config_ClearingFee where ClearingFee_BillNarration = 'F rate'");
+
+            page.Get("management/ClearingTax.aspx?id=" + id);
+            page.PostBack(Form(page.Html, "TxtFeeRate", "0.3.1"), button: "Button1");
+            Assert.Contains("<script language='javascript'>alert(\"", page.Html);
+            Assert.DoesNotContain("<script>winclose();</script>", page.Html);
+            Assert.Equal(0.2m, Db.Scalar("select ClearingFee_Rate from Config_ClearingFee where ClearingFee_ID = $1", id));
         }
 
         [Fact]

@@ -21,8 +21,8 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
     string ar1;
     string e1;
     string[,] r1;
-    static string Clients;
-    static string Script;
+    string Clients;
+    string Script;
     DataTable DT = new DataTable();
    
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
@@ -362,8 +362,9 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                this.Page.ClientScript.RegisterStartupScript(GetType(), "JScriptErr", "<script language='javascript'>alert(" + HttpUtility.JavaScriptStringEncode(ex.Message, true) + ");</script>");
             }
         }
         else
@@ -416,7 +417,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                         {
                             un = "checked";
                             Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript21", "<script>ALERT('');</script>");
-                            if ((ddlRateType.SelectedItem).ToString() == "2")
+                            if (ddlRateType.SelectedItem.Value.ToString() == "2")
                             {
                                 Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript2176", "<script>OnTaxChangedFromPage('2');</script>");
                                 return;
@@ -563,8 +564,9 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                this.Page.ClientScript.RegisterStartupScript(GetType(), "JScriptErr", "<script language='javascript'>alert(" + HttpUtility.JavaScriptStringEncode(ex.Message, true) + ");</script>");
             }
         }
     }
