@@ -36,6 +36,7 @@ public partial class Management_DutyRatesMaster_Int : System.Web.UI.Page, System
         if (HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
         Page.ClientScript.RegisterStartupScript(GetType(), "heightL", "<script>height();</script>");
         FillGridView();
