@@ -38,10 +38,9 @@ public partial class management_OfflineClient_Nominee : System.Web.UI.Page
             if (Request.QueryString["id"] == "ADD")
             {
                 DisableTabPages();
-                base.OnPreInit(e);
             }
         }
-
+        base.OnPreInit(e);
     }
     
     #region Disble Tabs
@@ -155,8 +154,9 @@ public partial class management_OfflineClient_Nominee : System.Web.UI.Page
 
             }
         }
-        catch
+        catch (Exception ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(GetType(), "ValueAllocation", "<script language='javascript'>alert(" + HttpUtility.JavaScriptStringEncode(ex.Message, true) + ");</script>");
             return;
         }
     }

@@ -41,15 +41,15 @@ public partial class management_OfflineClient_SecondHolder : System.Web.UI.Page
     #endregion
 
     /// <summary>
-    /// In add mode this runs only on the first request, before controls are used.
+    /// In add mode the tabs are hidden on the first request only, before controls are used.
     /// </summary>
     protected override void OnPreInit(EventArgs e)
     {
         if (!IsPostBack && Request.QueryString["id"] == "ADD")
         {
             DisableTabPages();
-            base.OnPreInit(e);
         }
+        base.OnPreInit(e);
     }
 
     #region Tabs Entry
