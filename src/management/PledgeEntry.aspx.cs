@@ -59,20 +59,26 @@ public partial class management_PledgeEntry : System.Web.UI.Page, System.Web.Ses
         String strCon = System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"];
         SqlConnection CON = new SqlConnection(strCon);
         CON.Open();
-        SqlCommand cmd = new SqlCommand("[Report_PledgedStocks]", CON);
-        cmd.CommandType = CommandType.StoredProcedure;
-        cmd.Parameters.AddWithValue("@Companyid", Session["LastCompany"].ToString().Trim());
-        cmd.Parameters.AddWithValue("@Finyear", HttpContext.Current.Session["LastFinYear"].ToString().Trim());
-        cmd.Parameters.AddWithValue("@Client", txtClient_hidden.Text.ToString().Trim());
-        cmd.Parameters.AddWithValue("@PledgedStocksID", "All");
-        SqlDataAdapter da = new SqlDataAdapter();
-        da.SelectCommand = cmd;
-        // In ADO.NET a timeout of 0 means the command waits with no limit.
-        cmd.CommandTimeout = 0;
-        // Reset clears earlier tables, so Tables[0] is always this call's result.
-        ds.Reset();
-        da.Fill(ds);
-        CON.Close();
+        try
+        {
+            SqlCommand cmd = new SqlCommand("[Report_PledgedStocks]", CON);
+            cmd.CommandType = CommandType.StoredProcedure;
+            cmd.Parameters.AddWithValue("@Companyid", Session["LastCompany"].ToString().Trim());
+            cmd.Parameters.AddWithValue("@Finyear", HttpContext.Current.Session["LastFinYear"].ToString().Trim());
+            cmd.Parameters.AddWithValue("@Client", txtClient_hidden.Text.ToString().Trim());
+            cmd.Parameters.AddWithValue("@PledgedStocksID", "All");
+            SqlDataAdapter da = new SqlDataAdapter();
+            da.SelectCommand = cmd;
+            // In ADO.NET a timeout of 0 means the command waits with no limit.
+            cmd.CommandTimeout = 0;
+            // Reset clears earlier tables, so Tables[0] is always this call's result.
+            ds.Reset();
+            da.Fill(ds);
+        }
+        finally
+        {
+            CON.Close();
+        }
         ViewState["dataset"] = ds;
     }
     protected void BtnScreen_Click(object sender, EventArgs e)
