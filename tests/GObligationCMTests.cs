@@ -13,15 +13,16 @@ namespace BackOffice.Tests
         const string Url = "management/ObligationStatementCM.aspx";
 
         // A user of branch 801 whose clients are Anita (two scrips) and Bharat (one buy), who traded in the
-        // current settlement, and Chitra, who did not.
+        // current settlement, and Chitra, who did not; a user of branch 802 (no clients), and one of branch 801 on NSE-FO.
         static GObligationCMTests()
         {
             Db.Execute("delete from trans_ExchangeTrades where ExchangeTrades_CustomerID like 'CLG%'; delete from Tbl_master_Contact where cnt_internalId like 'CLG%';"
                 + "delete from tbl_master_email where eml_cntId like 'CLG%'; delete from Master_Products where Products_ID in (8801, 8802);"
-                + "delete from tbl_trans_access where acc_userid = 811; delete from tbl_master_user where user_id = 811; delete from tbl_master_branch where branch_id = 801");
-            Db.Execute("insert into tbl_master_branch (branch_id, branch_description, branch_parentId) values (801, 'G branch', 0);"
-                + "insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) values (811, 'G', 'gobl', 'gobl811', 801, 'COR0000001', 18);"
-                + "insert into tbl_trans_access (acc_userid, acc_menuid) select 811, mnu_id from tbl_trans_menu where mnu_menulink = 'management/obligationstatementcm.aspx';"
+                + "delete from tbl_trans_access where acc_userid in (811, 812, 813); delete from tbl_master_user where user_id in (811, 812, 813); delete from tbl_master_branch where branch_id in (801, 802)");
+            Db.Execute("insert into tbl_master_branch (branch_id, branch_description, branch_parentId) values (801, 'G branch', 0), (802, 'G2 branch', 0);"
+                + "insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) values (811, 'G', 'gobl', 'gobl811', 801, 'COR0000001', 18),"
+                + " (812, 'G2', 'gobl2', 'gobl812', 802, 'COR0000001', 18), (813, 'G3', 'gobl3', 'gobl813', 801, 'COR0000001', 9);"
+                + "insert into tbl_trans_access (acc_userid, acc_menuid) select u, mnu_id from tbl_trans_menu, unnest(array[811, 812, 813]) u where mnu_menulink = 'management/obligationstatementcm.aspx';"
                 + "insert into Tbl_master_Contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_ucc, cnt_branchId) values ('CLG0000001', 'Anita', 'Gupta', 'G001', 801),"
                 + " ('CLG0000002', 'Bharat', 'Gokhale', 'G002', 801), ('CLG0000003', 'Chitra', 'Ghosh', 'G003', 801);"
                 + "insert into tbl_master_email (eml_cntId, eml_email) values ('CLG0000001', 'anita.g@example.com'), ('CLG0000002', 'bharat.g@example.com');"
@@ -37,9 +38,9 @@ namespace BackOffice.Tests
                 + " order by Settlements_StartDateTime desc limit 1) s");
         }
 
-        static PageClient Open()
+        static PageClient Open(string user = "gobl", string password = "gobl811")
         {
-            var page = new PageClient().SignIn("gobl", "gobl811");
+            var page = new PageClient().SignIn(user, password);
             page.Get(Url);
             return page;
         }
@@ -136,6 +137,19 @@ namespace BackOffice.Tests
             Assert.Contains("GOLDEN FOODS LTD", page.Html);
             Assert.Contains("SEBI Fee", page.Html);
             Assert.Contains(">81.00<", page.Html);
+        }
+
+        [Fact]
+        public void O1_AnotherUsersShowLeavesTheListedClientsAlone()
+        {
+            var page = Open();
+            Post(page, "btnScreen");
+            var other = Open("gobl2", "gobl812");
+            Post(other, "btnScreen");
+            Assert.Contains("norecord(1);", other.Html);
+            Post(page, "ASPxNext");
+            Assert.Contains("2 of 2 Record.", page.Html);
+            Assert.Contains("Bharat Gokhale", page.Html);
         }
 
         [Fact]

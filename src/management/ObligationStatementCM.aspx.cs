@@ -19,10 +19,10 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 {
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]);
     Converter oconverter = new Converter();
-    static DataTable dtClients = new DataTable();
-    static DataSet ds = new DataSet();
-    static string EmailTbl = "";
-    static DataTable ClientTableEmail = new DataTable();
+    DataTable dtClients = new DataTable();
+    DataSet ds = new DataSet();
+    string EmailTbl = "";
+    DataTable ClientTableEmail = new DataTable();
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
@@ -77,6 +77,12 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
         if (HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
+        }
+        if (IsPostBack && ViewState["dtClients"] != null)
+        {
+            dtClients = (DataTable)ViewState["dtClients"];
+            ClientTableEmail = dtClients;
         }
         SEBIFEE();
         if (!IsPostBack)
@@ -174,6 +180,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 
             }
             ClientTableEmail = dtClients;
+            ViewState["dtClients"] = dtClients;
         }
         else
         {
