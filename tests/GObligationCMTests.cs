@@ -152,6 +152,19 @@ namespace BackOffice.Tests
             Assert.Contains("Bharat Gokhale", page.Html);
         }
 
+        static string LedgerUrl() => Url + "?date=x&SegID=1&SettNo=" + Db.Scalar("select Settlements_Number || '-' || Settlements_TypeSuffix from Master_Settlements"
+            + " where Settlements_ExchangeSegmentID = 4 and Settlements_StartDateTime <= now() order by Settlements_StartDateTime desc limit 1")
+            + "&Compid=COR0000001&ClientID=CLG0000001";
+
+        [Fact]
+        public void O1_LedgerRefusesTheBillOfAClientOfAnotherBranch()
+        {
+            var page = new PageClient().SignIn("gobl2", "gobl812");
+            page.Get(LedgerUrl());
+            Assert.Contains("norecord(1);", page.Html);
+            Assert.DoesNotContain("GOLDEN FOODS LTD", page.Html);
+        }
+
         [Fact]
         public void O1_ClientWithoutTradesGivesNoRecord()
         {

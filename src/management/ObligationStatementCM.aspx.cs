@@ -1883,6 +1883,14 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
         {
             string result = null;
             string mastersegment = null;
+            SqlCommand ownercmd = new SqlCommand("select cnt_internalId from tbl_master_contact where cnt_internalId=@ClientID and ','+@BranchId+',' like '%,'+cast(cnt_branchId as varchar)+',%'");
+            ownercmd.Parameters.AddWithValue("@ClientID", Request.QueryString["ClientID"].ToString());
+            ownercmd.Parameters.AddWithValue("@BranchId", Session["userbranchHierarchy"].ToString());
+            if (Request.QueryString["Compid"].ToString() != Session["LastCompany"].ToString() || oDBEngine.FillTable(ownercmd).Rows.Count == 0)
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "norecord", "norecord(1);", true);
+                return;
+            }
             DataTable dtsegment = oDBEngine.GetDataTable("tbl_master_companyExchange,tbl_master_exchange"
                     , "exh_shortname+'-'+exch_segmentid", " exch_exchID=exh_cntID and exch_internalID=" + Convert.ToInt32(Request.QueryString["SegID"].ToString()));
             if (dtsegment.Rows[0][0].ToString() == "BSE-CM")
