@@ -166,6 +166,15 @@ namespace BackOffice.Tests
         }
 
         [Fact]
+        public void O1_LedgerJudgesTheSebiFeeOnTheLedgersSegment()
+        {
+            var page = new PageClient().SignIn("gobl3", "gobl813");    // signed in on NSE-FO, which charges no SEBI fee
+            page.Get(LedgerUrl());
+            Assert.Contains("GOLDEN FOODS LTD", page.Html);
+            Assert.Contains("SEBI Fee", page.Html);
+        }
+
+        [Fact]
         public void O1_ClientWithoutTradesGivesNoRecord()
         {
             var page = Open();

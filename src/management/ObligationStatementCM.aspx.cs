@@ -122,7 +122,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 
     private void SEBIFEE()
     {
-        DataTable dtSEBI = oDBEngine.GetDataTable("config_sebifee", "distinct sebifee_id", "cast('" + dtfor.Value + "' as datetime) between cast(CONVERT(VARCHAR(11),sebifee_DateFrom,106) as datetime) and cast(CONVERT(VARCHAR(11),isnull(sebifee_DateTo,'2100-01-01 00:00:00.000'),106) as datetime) and sebifee_ExchangeSegmentID='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and sebifee_CompanyID='" + Session["LastCompany"].ToString() + "' and sebifee_Applicablefor not in('None','NA')");
+        DataTable dtSEBI = oDBEngine.GetDataTable("config_sebifee", "distinct sebifee_id", "cast('" + dtfor.Value + "' as datetime) between cast(CONVERT(VARCHAR(11),sebifee_DateFrom,106) as datetime) and cast(CONVERT(VARCHAR(11),isnull(sebifee_DateTo,'2100-01-01 00:00:00.000'),106) as datetime) and sebifee_ExchangeSegmentID='" + Convert.ToInt32(Request.QueryString["SegID"] ?? Session["usersegid"].ToString()) + "' and sebifee_CompanyID='" + Session["LastCompany"].ToString() + "' and sebifee_Applicablefor not in('None','NA')");
         if (dtSEBI.Rows.Count > 0)
         {
             ViewState["SEBIFEE"] = "YES";
