@@ -311,7 +311,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     //bind dellevery
                     if (dellevery != 0 || delleveryamt != 0)
@@ -364,7 +364,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     contractsum = (totalsellamt - seltrans) - sectrans;
                     totalsellamt = 0;
@@ -414,7 +414,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         grandamt = grandamt + contractsum;
 
                         contractsum = 0;
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                 }
                 i++;
@@ -592,7 +592,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 //bind dellevery
                 if (dellevery != 0 || delleveryamt != 0)
@@ -645,7 +645,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 contractsum = (totalsellamt - seltrans) - sectrans;
                 //bind contractsum
@@ -687,7 +687,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     grandamt = grandamt + contractsum;
 
                     contractsum = 0;
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
             }
 
@@ -803,7 +803,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
             if (ds.Tables[3].Rows.Count > 0)
             {
                 html = html + "<tr><td colspan=11 align=left style=\"background-color:white\"><table width=\"40%\" border=" + Convert.ToChar(34) + 0 + Convert.ToChar(34) + " cellpadding=" + 0 + " cellspacing=" + 0 + " class=" + Convert.ToChar(34) + "gridcellleft" + Convert.ToChar(34) + ">";
-                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td><tr>";
+                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td></tr>";
                 //Bind Header
                 html = html + "<tr style=\"background-color: #DBEEF3;\">";
                 html = html + "<td align=\"center\"><b>Scrip Name</b></td>";
@@ -842,7 +842,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         html = html + "<td >&nbsp;</td>";
                     }
-                    html = html + "<tr>";
+                    html = html + "</tr>";
 
                 }
 
@@ -1295,7 +1295,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     //bind dellevery
                     if (dellevery != 0 || delleveryamt != 0)
@@ -1348,7 +1348,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     contractsum = (totalsellamt - seltrans) - sectrans;
                     totalsellamt = 0;
@@ -1398,7 +1398,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         grandamt = grandamt + contractsum;
 
                         contractsum = 0;
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                 }
                 i++;
@@ -1576,7 +1576,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 //bind dellevery
                 if (dellevery != 0 || delleveryamt != 0)
@@ -1629,7 +1629,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 contractsum = (totalsellamt - seltrans) - sectrans;
                 //bind contractsum
@@ -1671,7 +1671,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     grandamt = grandamt + contractsum;
 
                     contractsum = 0;
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
             }
 
@@ -1789,7 +1789,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
             if (ds.Tables[3].Rows.Count > 0)
             {
                 html = html + "<tr><td colspan=11 align=left style=\"background-color:white\"><table width=\"950px\" style=\"font-size:8pt;\" cellspacing=\"0\" cellpadding=\"0\" border=\"1\">";
-                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td><tr>";
+                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td></tr>";
                 //Bind Header
                 html = html + "<tr  style=\"background-color: #FFD4AA; color: Black;\">";
                 html = html + "<td align=\"center\"><b>Scrip Name</b></td>";
@@ -1828,7 +1828,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         html = html + "<td >&nbsp;</td>";
                     }
-                    html = html + "<tr>";
+                    html = html + "</tr>";
 
                 }
 
