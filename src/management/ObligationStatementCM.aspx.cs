@@ -1086,17 +1086,23 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         }
                     }
                     ReportDocument crystalReport = new ReportDocument();
-                    string report = string.Empty;
-                    report = HttpContext.Current.Server.MapPath("..\\management\\ObligationCMReport.rpt");
-                    crystalReport.Load(report);
-                    crystalReport.SetDataSource(ds.Tables[0]);
-                    crystalReport.Subreports["cmbillsubreport"].SetDataSource(ds.Tables[1]);
-                    crystalReport.SetParameterValue("@par1", ViewState["SEBIFEE"].ToString());
+                    try
+                    {
+                        string report = string.Empty;
+                        report = HttpContext.Current.Server.MapPath("..\\management\\ObligationCMReport.rpt");
+                        crystalReport.Load(report);
+                        crystalReport.SetDataSource(ds.Tables[0]);
+                        crystalReport.Subreports["cmbillsubreport"].SetDataSource(ds.Tables[1]);
+                        crystalReport.SetParameterValue("@par1", ViewState["SEBIFEE"].ToString());
 
-                    crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, HttpContext.Current.Response, true, "Bill Printing");
-                    crystalReport.Dispose();
-                    GC.Collect();
-                    ds.Dispose();
+                        crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, HttpContext.Current.Response, true, "Bill Printing");
+                    }
+                    finally
+                    {
+                        crystalReport.Dispose();
+                        GC.Collect();
+                        ds.Dispose();
+                    }
                 }
             }
             else
