@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using Xunit;
 
 namespace BackOffice.Tests
@@ -88,6 +90,18 @@ namespace BackOffice.Tests
             page.PostBack(Form(954, "ddloptionformail", "0"), button: "btnSendEmail");
             Assert.Contains("Email Created Successfully!!!", page.Html);
             Assert.Equal(1L, Mails(954, "client"));
+        }
+
+        [Fact]
+        public void O2_MailedStatementCarriesTheOpenPositionTotals()
+        {
+            var page = Open(959);
+            page.PostBack(Form(959, "ddloptionformail", "0"), button: "btnSendEmail");
+            page.Get(((string)Db.Scalar("select Emails_Attachments from Trans_Emails where Emails_RecipientEmail = 'client959@example.com'")).Replace('\\', '/'));
+            using var zip = new ZipArchive(new MemoryStream(page.Body));
+            var pdf = new StreamReader(zip.Entries[0].Open()).ReadToEnd();
+            Assert.Contains("Subreport OpenPosition:", pdf);
+            Assert.Contains("Subreport OpenPositionTotal:", pdf);
         }
 
         [Fact]

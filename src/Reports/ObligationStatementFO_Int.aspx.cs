@@ -874,6 +874,7 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
         crystalReport.SetDataSource(ds);
         crystalReport.Subreports["CurrencyConversion"].SetDataSource(ds.Tables[1]);
         crystalReport.Subreports["OpenPosition"].SetDataSource(ds.Tables[2]);
+        crystalReport.Subreports["OpenPositionTotal"].SetDataSource(ds.Tables[3]);
 
         zipfilName = PDFPath + fileName + ".zip";
 
@@ -900,6 +901,9 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
             DataTable dtopenposition = ds.Tables[2].Copy();
             dsvcustomerdetail2.Tables.Add(dtopenposition);
 
+            DataTable dtopenpositiontotal = ds.Tables[3].Copy();
+            dsvcustomerdetail2.Tables.Add(dtopenpositiontotal);
+
             foreach (DataRow row in foundRow)
             {
                 dsvcustomerdetail2.Tables[0].ImportRow(row);
@@ -910,6 +914,7 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
                 crystalReport.SetDataSource(dsvcustomerdetail2);
                 crystalReport.Subreports["CurrencyConversion"].SetDataSource(dsvcustomerdetail2.Tables[1]);
                 crystalReport.Subreports["OpenPosition"].SetDataSource(dsvcustomerdetail2.Tables[2]);
+                crystalReport.Subreports["OpenPositionTotal"].SetDataSource(dsvcustomerdetail2.Tables[3]);
 
                 if (ChkDISTRIBUTION.Checked)
                 {
