@@ -505,71 +505,78 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
             }
         }
         ReportDocument crystalReport = new ReportDocument();
+        try
+        {
+            ds.WriteXmlSchema(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"] + "\\reports\\foobligation_Int.xsd");
 
-        ds.WriteXmlSchema(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"] + "\\reports\\foobligation_Int.xsd");
+            string constr = ConfigurationManager.AppSettings["DBConnectionDefault"];
+            string[] strcon;
+            strcon = constr.Split(';');
 
-        string constr = ConfigurationManager.AppSettings["DBConnectionDefault"];
-        string[] strcon;
-        strcon = constr.Split(';');
+            string ReportFile = Server.MapPath("..\\management\\ObligationFoReport_Int.rpt");
 
-        string ReportFile = Server.MapPath("..\\management\\ObligationFoReport_Int.rpt");
+            crystalReport.Load(ReportFile);
 
-        crystalReport.Load(ReportFile);
+            crystalReport.SetDatabaseLogon(strcon[2].Substring(strcon[2].IndexOf("=")).Trim(), strcon[3].Substring(strcon[3].IndexOf("=")).Trim(), strcon[0].Substring(strcon[0].IndexOf("=")).Trim(), strcon[1].Substring(strcon[1].IndexOf("=")).Trim(), false);
+            crystalReport.SetDataSource(ds);
+            crystalReport.Subreports["CurrencyConversion"].SetDataSource(ds.Tables[1]);
+            crystalReport.Subreports["OpenPosition"].SetDataSource(ds.Tables[2]);
+            crystalReport.Subreports["OpenPositionTotal"].SetDataSource(ds.Tables[3]);
 
-        crystalReport.SetDatabaseLogon(strcon[2].Substring(strcon[2].IndexOf("=")).Trim(), strcon[3].Substring(strcon[3].IndexOf("=")).Trim(), strcon[0].Substring(strcon[0].IndexOf("=")).Trim(), strcon[1].Substring(strcon[1].IndexOf("=")).Trim(), false);
-        crystalReport.SetDataSource(ds);
-        crystalReport.Subreports["CurrencyConversion"].SetDataSource(ds.Tables[1]);
-        crystalReport.Subreports["OpenPosition"].SetDataSource(ds.Tables[2]);
-        crystalReport.Subreports["OpenPositionTotal"].SetDataSource(ds.Tables[3]);
-
-        if (ChkDISTRIBUTION.Checked)
-        {
-            crystalReport.SetParameterValue("@distribution", "CHK");
+            if (ChkDISTRIBUTION.Checked)
+            {
+                crystalReport.SetParameterValue("@distribution", "CHK");
+            }
+            else
+            {
+                crystalReport.SetParameterValue("@distribution", "UNCHK");
+            }
+            if (chkBothPrint.Checked)
+            {
+                crystalReport.SetParameterValue("@bothsideprint", "CHK");
+            }
+            else
+            {
+                crystalReport.SetParameterValue("@bothsideprint", "UNCHK");
+            }
+            if (ddldate.SelectedItem.Value.ToString() == "0")
+            {
+                this.ViewState["billprintdate"] = "F&O Obligation Statment " + oconverter.ArrangeDate2(dtfor.Value.ToString());
+            }
+            else
+            {
+                this.ViewState["billprintdate"] = "F&O Obligation Statment " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString());
+            }
+            DataTable dtVCompanyDetails = new DataTable();
+            dtVCompanyDetails = (DataTable)this.ViewState["VCompanyDetails"];
+            if (dtVCompanyDetails.Rows.Count > 0)
+            {
+                crystalReport.SetParameterValue("Comp_CINNo", Convert.ToString(dtVCompanyDetails.Rows[0][0]));
+                crystalReport.SetParameterValue("Complience_Name", Convert.ToString(dtVCompanyDetails.Rows[0][2]));
+                crystalReport.SetParameterValue("Complience_Mobile", Convert.ToString(dtVCompanyDetails.Rows[0][3]));
+                crystalReport.SetParameterValue("Complience_Email", Convert.ToString(dtVCompanyDetails.Rows[0][4]));
+            }
+            DataTable dtCustomHeader = new DataTable();
+            dtCustomHeader = (DataTable)this.ViewState["VCustomHeader"];
+            if (dtCustomHeader.Rows.Count > 0)
+            {
+                crystalReport.SetParameterValue("Header", dtCustomHeader.Rows[0][0].ToString());
+                crystalReport.SetParameterValue("Footer", dtCustomHeader.Rows[0][1].ToString());
+            }
+            if (rbExcel.Checked == true)
+            {
+                string FILE_NAME = this.ViewState["billprintdate"] + "_" + DateTime.Now.Ticks + ".xls";
+                crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.Excel, System.Web.HttpContext.Current.Response, true, FILE_NAME);
+            }
+            else
+            {
+                crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, System.Web.HttpContext.Current.Response, true, this.ViewState["billprintdate"].ToString().Trim());
+            }
         }
-        else
+        finally
         {
-            crystalReport.SetParameterValue("@distribution", "UNCHK");
-        }
-        if (chkBothPrint.Checked)
-        {
-            crystalReport.SetParameterValue("@bothsideprint", "CHK");
-        }
-        else
-        {
-            crystalReport.SetParameterValue("@bothsideprint", "UNCHK");
-        }
-        if (ddldate.SelectedItem.Value.ToString() == "0")
-        {
-            this.ViewState["billprintdate"] = "F&O Obligation Statment " + oconverter.ArrangeDate2(dtfor.Value.ToString());
-        }
-        else
-        {
-            this.ViewState["billprintdate"] = "F&O Obligation Statment " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString());
-        }
-        DataTable dtVCompanyDetails = new DataTable();
-        dtVCompanyDetails = (DataTable)this.ViewState["VCompanyDetails"];
-        if (dtVCompanyDetails.Rows.Count > 0)
-        {
-            crystalReport.SetParameterValue("Comp_CINNo", Convert.ToString(dtVCompanyDetails.Rows[0][0]));
-            crystalReport.SetParameterValue("Complience_Name", Convert.ToString(dtVCompanyDetails.Rows[0][2]));
-            crystalReport.SetParameterValue("Complience_Mobile", Convert.ToString(dtVCompanyDetails.Rows[0][3]));
-            crystalReport.SetParameterValue("Complience_Email", Convert.ToString(dtVCompanyDetails.Rows[0][4]));
-        }
-        DataTable dtCustomHeader = new DataTable();
-        dtCustomHeader = (DataTable)this.ViewState["VCustomHeader"];
-        if (dtCustomHeader.Rows.Count > 0)
-        {
-            crystalReport.SetParameterValue("Header", dtCustomHeader.Rows[0][0].ToString());
-            crystalReport.SetParameterValue("Footer", dtCustomHeader.Rows[0][1].ToString());
-        }
-        if (rbExcel.Checked == true)
-        {
-            string FILE_NAME = this.ViewState["billprintdate"] + "_" + DateTime.Now.Ticks + ".xls";
-            crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.Excel, System.Web.HttpContext.Current.Response, true, FILE_NAME);
-        }
-        else
-        {
-            crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, System.Web.HttpContext.Current.Response, true, this.ViewState["billprintdate"].ToString().Trim());
+            crystalReport.Close();
+            crystalReport.Dispose();
         }
     }
 
