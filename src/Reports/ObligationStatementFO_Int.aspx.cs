@@ -517,7 +517,7 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
 
             crystalReport.Load(ReportFile);
 
-            crystalReport.SetDatabaseLogon(strcon[2].Substring(strcon[2].IndexOf("=")).Trim(), strcon[3].Substring(strcon[3].IndexOf("=")).Trim(), strcon[0].Substring(strcon[0].IndexOf("=")).Trim(), strcon[1].Substring(strcon[1].IndexOf("=")).Trim(), false);
+            crystalReport.SetDatabaseLogon(strcon[2].Substring(strcon[2].IndexOf("=") + 1).Trim(), strcon[3].Substring(strcon[3].IndexOf("=") + 1).Trim(), strcon[0].Substring(strcon[0].IndexOf("=") + 1).Trim(), strcon[1].Substring(strcon[1].IndexOf("=") + 1).Trim(), false);
             crystalReport.SetDataSource(ds);
             crystalReport.Subreports["CurrencyConversion"].SetDataSource(ds.Tables[1]);
             crystalReport.Subreports["OpenPosition"].SetDataSource(ds.Tables[2]);
@@ -877,7 +877,7 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
 
         crystalReport.Load(ReportFile);
 
-        crystalReport.SetDatabaseLogon(strcon[2].Substring(strcon[2].IndexOf("=")).Trim(), strcon[3].Substring(strcon[3].IndexOf("=")).Trim(), strcon[0].Substring(strcon[0].IndexOf("=")).Trim(), strcon[1].Substring(strcon[1].IndexOf("=")).Trim(), false);
+        crystalReport.SetDatabaseLogon(strcon[2].Substring(strcon[2].IndexOf("=") + 1).Trim(), strcon[3].Substring(strcon[3].IndexOf("=") + 1).Trim(), strcon[0].Substring(strcon[0].IndexOf("=") + 1).Trim(), strcon[1].Substring(strcon[1].IndexOf("=") + 1).Trim(), false);
         crystalReport.SetDataSource(ds);
         crystalReport.Subreports["CurrencyConversion"].SetDataSource(ds.Tables[1]);
         crystalReport.Subreports["OpenPosition"].SetDataSource(ds.Tables[2]);
