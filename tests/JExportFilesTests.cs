@@ -84,6 +84,20 @@ namespace BackOffice.Tests
         }
 
         [Fact]
+        public void E2_FieldWithoutValueKeepsItsPlace()
+        {
+            Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ2000002', 'Asha', 'JAS02', 1) on conflict do nothing");
+            Db.Execute("delete from Trans_FOTrades where FOTrades_CustomerID = 'CLJ2000002'");
+            Db.Execute("insert into Trans_FOTrades (FOTrades_CompanyID, FOTrades_Segment, FOTrades_CustomerID, FOTrades_TradeDate, FOTrades_Symbol, "
+                + "FOTrades_Expiry, FOTrades_BuySell, FOTrades_Quantity, FOTrades_Price) values ('COR0000001', 3, 'CLJ2000002', '2026-08-04', 'INFY', '2027-01-28', 'B', 400, 1500)");
+            var page = SignInFo();
+            page.Get("management/customfiles.aspx");
+            page.PostBack(new Dictionary<string, string> { { "dtfrom", "04-08-2026" }, { "dtto", "04-08-2026" }, { "txtClient_hidden", "CLJ2000002" },
+                { "cmbfiletype", "DAILY" } }, button: "btnshow");
+            Assert.StartsWith("04-Aug-2026,JAS02,,INFY,28-Jan-2027,", page.Html);    // a trade without its instrument
+        }
+
+        [Fact]
         public void E3_ShortageFileIsBuiltDownloadedAndCanceled()
         {
             Db.Execute("delete from Trans_Exportfiles where ExportFiles_Type = 'ShortageReporting' and ExportFiles_Name like '%15062026%'");

@@ -148,8 +148,8 @@ public partial class management_customfiles : System.Web.UI.Page
 
                         for (int i = 0; i < colcount; i++)
                         {
-                            // A null cell writes neither a value nor a comma, so a row with nulls
-                            // has fewer fields.
+                            // A null cell writes no value, only its comma, so the later fields
+                            // keep their places.
                             if (!Convert.IsDBNull(dr[i]))
                             {
                                 // The last column gets no trailing comma, e.g. values 1, 2, 3
@@ -162,6 +162,10 @@ public partial class management_customfiles : System.Web.UI.Page
                                 {
                                     sw1.Write(dr[i] + ",");
                                 }
+                            }
+                            else if (i != colcount - 1)
+                            {
+                                sw1.Write(",");
                             }
                         }
                         sw1.Write(sw1.NewLine);//this function will move the next value to next line  
