@@ -88,27 +88,32 @@ public partial class management_customfiles : System.Web.UI.Page
         string connectionString1 = ConfigurationSettings.AppSettings["DBConnectionDefault"];
         SqlConnection cnn1 = new SqlConnection(connectionString1);
         cnn1.Open();
-
-        SqlCommand newcmd1 = new SqlCommand("[Customfiles]", cnn1);
-        newcmd1.CommandType = CommandType.StoredProcedure;
-        // Session values must be present; a null LastCompany, usersegid or ExchangeSegmentID
-        // throws on ToString before the query runs.
-        newcmd1.Parameters.AddWithValue("@companyid", Session["LastCompany"].ToString());
-        newcmd1.Parameters.AddWithValue("@segment", Convert.ToInt32(Session["usersegid"].ToString()));
-        newcmd1.Parameters.AddWithValue("@fromdate", dtfrom.Value);
-        newcmd1.Parameters.AddWithValue("@todate", dtto.Value);
-        newcmd1.Parameters.AddWithValue("@clients", txtClient_hidden.Text.ToString());
-        newcmd1.Parameters.AddWithValue("@MasterSegment", System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString());
-        newcmd1.Parameters.AddWithValue("@filetype", cmbfiletype.SelectedItem.Value.ToString());
-        SqlDataAdapter adp1 = new SqlDataAdapter();
-        adp1.SelectCommand = newcmd1;
-        // Zero removes the command time limit, so a long export is not cut off.
-        newcmd1.CommandTimeout = 0;
-        // Reset drops tables from any earlier fill so the result set indexes used later stay
-        // fixed.
-        ds.Reset();
-        adp1.Fill(ds);
-        cnn1.Close();
+        try
+        {
+            SqlCommand newcmd1 = new SqlCommand("[Customfiles]", cnn1);
+            newcmd1.CommandType = CommandType.StoredProcedure;
+            // Session values must be present; a null LastCompany, usersegid or ExchangeSegmentID
+            // throws on ToString before the query runs.
+            newcmd1.Parameters.AddWithValue("@companyid", Session["LastCompany"].ToString());
+            newcmd1.Parameters.AddWithValue("@segment", Convert.ToInt32(Session["usersegid"].ToString()));
+            newcmd1.Parameters.AddWithValue("@fromdate", dtfrom.Value);
+            newcmd1.Parameters.AddWithValue("@todate", dtto.Value);
+            newcmd1.Parameters.AddWithValue("@clients", txtClient_hidden.Text.ToString());
+            newcmd1.Parameters.AddWithValue("@MasterSegment", System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString());
+            newcmd1.Parameters.AddWithValue("@filetype", cmbfiletype.SelectedItem.Value.ToString());
+            SqlDataAdapter adp1 = new SqlDataAdapter();
+            adp1.SelectCommand = newcmd1;
+            // Zero removes the command time limit, so a long export is not cut off.
+            newcmd1.CommandTimeout = 0;
+            // Reset drops tables from any earlier fill so the result set indexes used later stay
+            // fixed.
+            ds.Reset();
+            adp1.Fill(ds);
+        }
+        finally
+        {
+            cnn1.Close();
+        }
     }
     private void filegenerate()
     {
@@ -181,19 +186,25 @@ public partial class management_customfiles : System.Web.UI.Page
             string databaseConnectionString = ConfigurationSettings.AppSettings["DBConnectionDefault"];
             SqlConnection conn = new SqlConnection(databaseConnectionString);
             conn.Open();
-            SqlCommand sqlCommand = new SqlCommand("[sp_Insert_ExportFiles]", conn);
-            sqlCommand.CommandType = CommandType.StoredProcedure;
-            sqlCommand.Parameters.AddWithValue("@segid", Convert.ToInt32(Session["usersegid"].ToString()));
-            sqlCommand.Parameters.AddWithValue("@file_type", "CUSTOMFILES");
-            // Same name as the file on disk, without folder or extension.
-            sqlCommand.Parameters.AddWithValue("@file_name", ds.Tables[2].Rows[0]["file1"].ToString() + '_' + ds.Tables[2].Rows[0]["FROMDATE"].ToString() + '_' +
-              ds.Tables[2].Rows[0]["TODATE"].ToString() + '_' + ds.Tables[2].Rows[0]["SEGMENTNAME"].ToString());
-            sqlCommand.Parameters.AddWithValue("@userid", HttpContext.Current.Session["userid"]);
-            sqlCommand.Parameters.AddWithValue("@batch_number", "");
-            sqlCommand.Parameters.AddWithValue("@file_path", savefilepath);
-            sqlCommand.CommandTimeout = 0;
-            sqlCommand.ExecuteNonQuery();
-            conn.Close();
+            try
+            {
+                SqlCommand sqlCommand = new SqlCommand("[sp_Insert_ExportFiles]", conn);
+                sqlCommand.CommandType = CommandType.StoredProcedure;
+                sqlCommand.Parameters.AddWithValue("@segid", Convert.ToInt32(Session["usersegid"].ToString()));
+                sqlCommand.Parameters.AddWithValue("@file_type", "CUSTOMFILES");
+                // Same name as the file on disk, without folder or extension.
+                sqlCommand.Parameters.AddWithValue("@file_name", ds.Tables[2].Rows[0]["file1"].ToString() + '_' + ds.Tables[2].Rows[0]["FROMDATE"].ToString() + '_' +
+                  ds.Tables[2].Rows[0]["TODATE"].ToString() + '_' + ds.Tables[2].Rows[0]["SEGMENTNAME"].ToString());
+                sqlCommand.Parameters.AddWithValue("@userid", HttpContext.Current.Session["userid"]);
+                sqlCommand.Parameters.AddWithValue("@batch_number", "");
+                sqlCommand.Parameters.AddWithValue("@file_path", savefilepath);
+                sqlCommand.CommandTimeout = 0;
+                sqlCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                conn.Close();
+            }
             // The download starts only after the file is closed and logged.
             fn();
         }
