@@ -378,6 +378,7 @@ public partial class Reports_PositionFileXTS : System.Web.UI.Page, System.Web.UI
             {
                 SqlConnection con = new SqlConnection(strCon);
                 con.Open();
+                try
                 {
                     SqlCommand cmd = new SqlCommand("[sp_Insert_ExportFiles]", con);
                     cmd.CommandType = CommandType.StoredProcedure;
@@ -389,9 +390,12 @@ public partial class Reports_PositionFileXTS : System.Web.UI.Page, System.Web.UI
                     cmd.Parameters.AddWithValue("@file_path", savefilepath);
                     cmd.CommandTimeout = 0;
                     cmd.ExecuteNonQuery();
-                    con.Close();
 
                     filegenerate();
+                }
+                finally
+                {
+                    con.Close();
                 }
             }
         }
