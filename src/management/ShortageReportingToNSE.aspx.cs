@@ -89,8 +89,9 @@ public partial class Management_ShortageReportingToNSE : System.Web.UI.Page
                 gridBatch.JSProperties["cpBatchData"] = "ClickBtn";
             }
         }
-        catch
+        catch (Exception ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(GetType(), "ExportFetchError", "<script language='javascript'>alert(" + HttpUtility.JavaScriptStringEncode(ex.Message, true) + ");</script>");
         }
     }
     #endregion
