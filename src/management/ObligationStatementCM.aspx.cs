@@ -19,10 +19,10 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 {
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]);
     Converter oconverter = new Converter();
-    static DataTable dtClients = new DataTable();
-    static DataSet ds = new DataSet();
-    static string EmailTbl = "";
-    static DataTable ClientTableEmail = new DataTable();
+    DataTable dtClients = new DataTable();
+    DataSet ds = new DataSet();
+    string EmailTbl = "";
+    DataTable ClientTableEmail = new DataTable();
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
@@ -74,6 +74,12 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
         if (HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
+        }
+        if (IsPostBack && ViewState["dtClients"] != null)
+        {
+            dtClients = (DataTable)ViewState["dtClients"];
+            ClientTableEmail = dtClients;
         }
         SEBIFEE();
         if (!IsPostBack)
@@ -113,7 +119,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 
     private void SEBIFEE()
     {
-        DataTable dtSEBI = oDBEngine.GetDataTable("config_sebifee", "distinct sebifee_id", "cast('" + dtfor.Value + "' as datetime) between cast(CONVERT(VARCHAR(11),sebifee_DateFrom,106) as datetime) and cast(CONVERT(VARCHAR(11),isnull(sebifee_DateTo,'2100-01-01 00:00:00.000'),106) as datetime) and sebifee_ExchangeSegmentID='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and sebifee_CompanyID='" + Session["LastCompany"].ToString() + "' and sebifee_Applicablefor not in('None','NA')");
+        DataTable dtSEBI = oDBEngine.GetDataTable("config_sebifee", "distinct sebifee_id", "cast('" + dtfor.Value + "' as datetime) between cast(CONVERT(VARCHAR(11),sebifee_DateFrom,106) as datetime) and cast(CONVERT(VARCHAR(11),isnull(sebifee_DateTo,'2100-01-01 00:00:00.000'),106) as datetime) and sebifee_ExchangeSegmentID='" + Convert.ToInt32(Request.QueryString["SegID"] ?? Session["usersegid"].ToString()) + "' and sebifee_CompanyID='" + Session["LastCompany"].ToString() + "' and sebifee_Applicablefor not in('None','NA')");
         if (dtSEBI.Rows.Count > 0)
         {
             ViewState["SEBIFEE"] = "YES";
@@ -171,6 +177,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
 
             }
             ClientTableEmail = dtClients;
+            ViewState["dtClients"] = dtClients;
         }
         else
         {
@@ -301,7 +308,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     //bind dellevery
                     if (dellevery != 0 || delleveryamt != 0)
@@ -354,7 +361,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     contractsum = (totalsellamt - seltrans) - sectrans;
                     totalsellamt = 0;
@@ -404,7 +411,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         grandamt = grandamt + contractsum;
 
                         contractsum = 0;
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                 }
                 i++;
@@ -582,7 +589,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 //bind dellevery
                 if (dellevery != 0 || delleveryamt != 0)
@@ -635,7 +642,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 contractsum = (totalsellamt - seltrans) - sectrans;
                 //bind contractsum
@@ -677,7 +684,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     grandamt = grandamt + contractsum;
 
                     contractsum = 0;
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
             }
 
@@ -793,7 +800,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
             if (ds.Tables[3].Rows.Count > 0)
             {
                 html = html + "<tr><td colspan=11 align=left style=\"background-color:white\"><table width=\"40%\" border=" + Convert.ToChar(34) + 0 + Convert.ToChar(34) + " cellpadding=" + 0 + " cellspacing=" + 0 + " class=" + Convert.ToChar(34) + "gridcellleft" + Convert.ToChar(34) + ">";
-                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td><tr>";
+                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td></tr>";
                 //Bind Header
                 html = html + "<tr style=\"background-color: #DBEEF3;\">";
                 html = html + "<td align=\"center\"><b>Scrip Name</b></td>";
@@ -832,7 +839,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         html = html + "<td >&nbsp;</td>";
                     }
-                    html = html + "<tr>";
+                    html = html + "</tr>";
 
                 }
 
@@ -1076,17 +1083,23 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         }
                     }
                     ReportDocument crystalReport = new ReportDocument();
-                    string report = string.Empty;
-                    report = HttpContext.Current.Server.MapPath("..\\management\\ObligationCMReport.rpt");
-                    crystalReport.Load(report);
-                    crystalReport.SetDataSource(ds.Tables[0]);
-                    crystalReport.Subreports["cmbillsubreport"].SetDataSource(ds.Tables[1]);
-                    crystalReport.SetParameterValue("@par1", ViewState["SEBIFEE"].ToString());
+                    try
+                    {
+                        string report = string.Empty;
+                        report = HttpContext.Current.Server.MapPath("..\\management\\ObligationCMReport.rpt");
+                        crystalReport.Load(report);
+                        crystalReport.SetDataSource(ds.Tables[0]);
+                        crystalReport.Subreports["cmbillsubreport"].SetDataSource(ds.Tables[1]);
+                        crystalReport.SetParameterValue("@par1", ViewState["SEBIFEE"].ToString());
 
-                    crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, HttpContext.Current.Response, true, "Bill Printing");
-                    crystalReport.Dispose();
-                    GC.Collect();
-                    ds.Dispose();
+                        crystalReport.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, HttpContext.Current.Response, true, "Bill Printing");
+                    }
+                    finally
+                    {
+                        crystalReport.Dispose();
+                        GC.Collect();
+                        ds.Dispose();
+                    }
                 }
             }
             else
@@ -1285,7 +1298,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     //bind dellevery
                     if (dellevery != 0 || delleveryamt != 0)
@@ -1338,7 +1351,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                         html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                     contractsum = (totalsellamt - seltrans) - sectrans;
                     totalsellamt = 0;
@@ -1388,7 +1401,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         grandamt = grandamt + contractsum;
 
                         contractsum = 0;
-                        html = html + "<tr>";
+                        html = html + "</tr>";
                     }
                 }
                 i++;
@@ -1566,7 +1579,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 //bind dellevery
                 if (dellevery != 0 || delleveryamt != 0)
@@ -1619,7 +1632,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
                     html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
                     html = html + "<td>&nbsp;</td>";
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
                 contractsum = (totalsellamt - seltrans) - sectrans;
                 //bind contractsum
@@ -1661,7 +1674,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     grandamt = grandamt + contractsum;
 
                     contractsum = 0;
-                    html = html + "<tr>";
+                    html = html + "</tr>";
                 }
             }
 
@@ -1779,7 +1792,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
             if (ds.Tables[3].Rows.Count > 0)
             {
                 html = html + "<tr><td colspan=11 align=left style=\"background-color:white\"><table width=\"950px\" style=\"font-size:8pt;\" cellspacing=\"0\" cellpadding=\"0\" border=\"1\">";
-                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td><tr>";
+                html = html + "<tr><td style=\"background-color:lavender\" colspan=4>Delivery Position Summary</td></tr>";
                 //Bind Header
                 html = html + "<tr  style=\"background-color: #FFD4AA; color: Black;\">";
                 html = html + "<td align=\"center\"><b>Scrip Name</b></td>";
@@ -1818,7 +1831,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         html = html + "<td >&nbsp;</td>";
                     }
-                    html = html + "<tr>";
+                    html = html + "</tr>";
 
                 }
 
@@ -1873,6 +1886,14 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
         {
             string result = null;
             string mastersegment = null;
+            SqlCommand ownercmd = new SqlCommand("select cnt_internalId from tbl_master_contact where cnt_internalId=@ClientID and ','+@BranchId+',' like '%,'+cast(cnt_branchId as varchar)+',%'");
+            ownercmd.Parameters.AddWithValue("@ClientID", Request.QueryString["ClientID"].ToString());
+            ownercmd.Parameters.AddWithValue("@BranchId", Session["userbranchHierarchy"].ToString());
+            if (Request.QueryString["Compid"].ToString() != Session["LastCompany"].ToString() || oDBEngine.FillTable(ownercmd).Rows.Count == 0)
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "norecord", "norecord(1);", true);
+                return;
+            }
             DataTable dtsegment = oDBEngine.GetDataTable("tbl_master_companyExchange,tbl_master_exchange"
                     , "exh_shortname+'-'+exch_segmentid", " exch_exchID=exh_cntID and exch_internalID=" + Convert.ToInt32(Request.QueryString["SegID"].ToString()));
             if (dtsegment.Rows[0][0].ToString() == "BSE-CM")
