@@ -1,4 +1,4 @@
--- NSDL beneficiary accounts: the joint holders shown by management/frmNsdlClients_JointHolders.aspx (R3).
+-- NSDL beneficiary accounts: the joint holders shown by management/frmNsdlClients_JointHolders.aspx.
 create table Master_NsdlClients (
     NsdlClients_BenAccountID varchar(16) primary key,
     NsdlClients_BenSecondHolderName varchar(100),

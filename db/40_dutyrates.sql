@@ -1,4 +1,4 @@
--- Duty rates between exchanges, listed by management/DutyRatesMaster_Int.aspx (C3).
+-- Duty rates between exchanges, listed by management/DutyRatesMaster_Int.aspx.
 create table Trans_IntDutyRates (
     IntDutyRates_ID serial primary key,
     IntDutyRates_ExchangeSegmentID int,

@@ -1,4 +1,4 @@
--- Cash-market trades and the BSE trade import of management/Tradesiframe.aspx (T1, T2).
+-- Cash-market trades and the BSE trade import of management/Tradesiframe.aspx.
 
 -- trans_ExchangeTrades: one row a trade, as imported from an exchange trade file. Columns: _ID key; _CompanyID
 -- company (tbl_master_company); _Segment company segment (tbl_master_companyExchange.exch_internalId, Session

@@ -1,4 +1,4 @@
--- Uploads (T3-T8): MAREX trades, NSE-CM early pay-in, INPX/INKX closing rates, NMASS margins, trades pulled from a
+-- Uploads: MAREX trades, NSE-CM early pay-in, INPX/INKX closing rates, NMASS margins, trades pulled from a
 -- linked company-segment. Trades go to trans_ExchangeTrades (db/50_trades.sql).
 alter table trans_ExchangeTrades add column ExchangeTrades_OrderNumber varchar(30), add column ExchangeTrades_FinYear varchar(10);
 create table Trans_EarlyPayIn (

@@ -1,5 +1,5 @@
--- Settlements (management/calendar.aspx, C1), clearing-fee set-ups (management/ClearingTax.aspx, C2) and the
--- insurance commission payable set-up (management/frm_insurancecommission_PayableSetup.aspx, C4).
+-- Settlements (management/calendar.aspx), clearing-fee set-ups (management/ClearingTax.aspx) and the
+-- insurance commission payable set-up (management/frm_insurancecommission_PayableSetup.aspx).
 alter table Master_Settlements add column Settlements_LastModifyUser int, add column Settlements_LastModifyDateTime datetime;
 
 -- Adds a settlement; rt = 0 when the segment already has that number and type (suffix), else the new Settlements_ID.

@@ -1,4 +1,4 @@
--- F&O obligation statement (Reports/ObligationStatementFO_Int.aspx, O2): F&O trades and daily settlement prices,
+-- F&O obligation statement (Reports/ObligationStatementFO_Int.aspx): F&O trades and daily settlement prices,
 -- the company's CIN and compliance officer, custom report headers/footers, and the mail queue of GenericEmail.
 create table Trans_FOTrades (
     FOTrades_ID serial primary key,

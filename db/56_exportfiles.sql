@@ -1,4 +1,4 @@
--- Export files (E1-E3): the export log, the F&O trades' instrument (XTS position file, custom files), the clients'
+-- Export files: the export log, the F&O trades' instrument (XTS position file, custom files), the clients'
 -- delivery obligations (NSE shortage reporting), and their procedures.
 create table Trans_Exportfiles (
     ExportFiles_ID serial primary key,

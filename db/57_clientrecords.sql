@@ -1,4 +1,4 @@
--- Client records (R4): the clients' pledged stocks (management/PledgeEntry.aspx).
+-- Client records: the clients' pledged stocks (management/PledgeEntry.aspx).
 create table Trans_PledgedStocks (
     PledgedStocks_ID serial primary key,
     PledgedStocks_CompanyID varchar(10),

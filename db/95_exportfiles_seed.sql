@@ -1,6 +1,6 @@
 -- Rows to try the export files and client records pages with: two clients in a group; an NSE F&O user (xts / xts) whose
--- company holds their F&O trades (E1, E2); a short delivery in the seeded BSE settlement, delivery pay-out
--- 2026-12-02 (E3); stocks pledged by one of the clients (R4).
+-- company holds their F&O trades; a short delivery in the seeded BSE settlement, delivery pay-out
+-- 2026-12-02; stocks pledged by one of the clients.
 insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_ucc, cnt_branchId)
 values ('CLX0000001', 'Arjun', 'Mehta', 'AM101', 1), ('CLX0000002', 'Divya', 'Mehta', 'DM102', 1);
 insert into tbl_master_groupmaster (gpm_code, gpm_description, gpm_Type) values ('FAM1', 'Mehta family', 'Family');

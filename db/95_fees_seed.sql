@@ -1,4 +1,4 @@
--- Seed rows to try the charges pages (C2-C4): a scrip, a charge group, accounts, a duty rate, an insurer
+-- Seed rows to try the charges pages: a scrip, a charge group, accounts, a duty rate, an insurer
 -- (a Relationship Partner contact) with its payable commission set-up.
 insert into Master_Products (Products_ID, Products_Name, Products_ShortName) values (9501, 'Infosys Ltd', 'INFY');
 insert into Master_ChargeGroup (ChargeGroup_Code, ChargeGroup_Name, ChargeGroup_Type) values ('RETAIL', 'Retail clients', '2');

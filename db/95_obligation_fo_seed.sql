@@ -1,4 +1,4 @@
--- A small F&O seed for the F&O obligation statement (O2): the company's CIN, the NSE-FO compliance officer, a header
+-- A small F&O seed for the F&O obligation statement: the company's CIN, the NSE-FO compliance officer, a header
 -- and a footer, two clients (one in group FAM01 of type Family) with NIFTY futures and option trades on
 -- 01-Dec-2026 and 02-Dec-2026 and the settlement prices of those days.
 update tbl_master_company set cmp_CIN = 'U67120MH2020PLC000001' where cmp_internalId = 'COR0000001';

@@ -1,4 +1,4 @@
--- To try the uploads (T3-T8): two products the rate and margin files can name; a partner company with an NSE-CM
+-- To try the uploads: two products the rate and margin files can name; a partner company with an NSE-CM
 -- segment and its user (partner / partner), who imports trades there (MAREX page); a client whose trade code in the
 -- demo company is linked to that segment, so that admin can pull the client's trades from it.
 insert into Master_Products (Products_Name, Products_ShortName) values ('Reliance Industries Ltd', 'RELIANCE'), ('Infosys Ltd', 'INFY');

@@ -5,7 +5,7 @@ namespace BackOffice.Tests
     public class StartTests
     {
         [Fact]
-        public void S1_SignInReachesThePageList()
+        public void SignInReachesThePageList()
         {
             var page = new PageClient().SignIn();
             Assert.EndsWith("/Default.aspx", page.Url);
@@ -14,7 +14,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void S1_WrongPasswordIsRefused()
+        public void WrongPasswordIsRefused()
         {
             var page = new PageClient().SignIn("admin", "wrong");
             Assert.Contains("Login.aspx", page.Url);
@@ -24,7 +24,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void S2_PageWithoutSessionLandsOnSignIn()
+        public void PageWithoutSessionLandsOnSignIn()
         {
             var page = new PageClient();
             page.Get("management/DutyRatesMaster_Int.aspx");
@@ -32,7 +32,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void S3_PageWithoutRightIsRefused()
+        public void PageWithoutRightIsRefused()
         {
             Db.Execute("delete from tbl_master_user where user_id = 901");
             Db.Execute("delete from tbl_trans_access where acc_userid = 901");

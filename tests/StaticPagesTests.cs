@@ -7,7 +7,7 @@ namespace BackOffice.Tests
         [Theory]
         [InlineData("management/frm_legendPopUp.aspx", "Legend")]
         [InlineData("management/HRCostEmployee.aspx", "HR Cost Employee")]
-        public void P1_StaticPageOpens(string path, string title)
+        public void StaticPageOpens(string path, string title)
         {
             var page = new PageClient();
             page.Get(path);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    public class FSettlementsFeesTests
+    public class SettlementsFeesTests
     {
         /// <summary>What a browser posts from the page: text and hidden inputs, checked boxes, selected options (not disabled ones).</summary>
         static Dictionary<string, string> Form(string html, params string[] changes)
@@ -34,10 +34,10 @@ namespace BackOffice.Tests
             return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
         }
 
-        #region C1 settlements
+        #region Settlements
 
         [Fact]
-        public void C1_AddsThenEditsSettlement()
+        public void AddsThenEditsSettlement()
         {
             Db.Execute("delete from Master_Settlements where Settlements_Number in ('2026701', '2026702')");
             var page = new PageClient().SignIn();
@@ -60,7 +60,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C1_DuplicateNumberAndTypeRefused()
+        public void DuplicateNumberAndTypeRefused()
         {
             Db.Execute("delete from Master_Settlements where Settlements_Number = '2026711'");
             Db.Execute("insert into Master_Settlements (Settlements_ExchangeSegmentID, Settlements_FinYear, Settlements_Type, Settlements_Number, "
@@ -77,7 +77,7 @@ namespace BackOffice.Tests
         [InlineData("admin", 4, "Trade For Trade(T+1) ", "N", "Trade For Trade(T+1) [N]")]
         [InlineData("nsecash", 1, "TFT Auction/BuyBack", "X", "TFT Auction/BuyBack[X]")]
         [InlineData("nsecash", 1, "Normal Rolling(T+0) ", "5", "Normal Rolling(T+0) [5]")]
-        public void C1_EditShowsAndKeepsTheStoredType(string user, int segment, string type, string suffix, string shown)
+        public void EditShowsAndKeepsTheStoredType(string user, int segment, string type, string suffix, string shown)
         {
             Db.Execute("delete from Master_Settlements where Settlements_Number = '2026731'");
             Db.Execute("delete from tbl_trans_access where acc_userid = 922; delete from tbl_master_user where user_id = 922");
@@ -99,7 +99,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C1_FailedAddIsReportedAndTheWindowStaysOpen()
+        public void FailedAddIsReportedAndTheWindowStaysOpen()
         {
             // the next number after 9999999 does not fit the number column, so the add of an empty number fails
             Db.Execute("delete from Master_Settlements where Settlements_Number = '9999999'");
@@ -114,7 +114,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C1_ExpiredSessionSignsOff()
+        public void ExpiredSessionSignsOff()
         {
             var page = new PageClient();
             page.Get("management/calendar.aspx?id=ADD/18");
@@ -123,7 +123,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C1_AddsYearlyFuturesSettlementForNonCashSegment()
+        public void AddsYearlyFuturesSettlementForNonCashSegment()
         {
             Db.Execute("delete from Master_Settlements where Settlements_FinYear = '2031-2032'; delete from Master_FinYear where FinYear_Code = '2031-2032'");
             Db.Execute("insert into Master_FinYear values ('2031-2032', '2031-04-01', '2032-03-31')");
@@ -140,10 +140,10 @@ namespace BackOffice.Tests
 
         #endregion
 
-        #region C2 clearing fees
+        #region Clearing fees
 
         [Fact]
-        public void C2_AddsThenEditsClearingFee()
+        public void AddsThenEditsClearingFee()
         {
             Db.Execute("delete from Config_ClearingFee where ClearingFee_BillNarration = 'F add'");
             var page = new PageClient().SignIn();
@@ -163,7 +163,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C2_DuplicateClearingFeeRefused()
+        public void DuplicateClearingFeeRefused()
         {
             Db.Execute("delete from Config_ClearingFee where ClearingFee_ProductType = 'O'");
             Db.Execute("insert into Config_ClearingFee (ClearingFee_CompanyID, ClearingFee_SegmentID, ClearingFee_GroupCode, ClearingFee_ProductType, "
@@ -177,7 +177,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C2_UnreadableFeeRateIsReported()
+        public void UnreadableFeeRateIsReported()
         {
             Db.Execute("delete from Config_ClearingFee where ClearingFee_BillNarration = 'F rate'");
             var page = new PageClient().SignIn();
@@ -198,7 +198,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C2_RateTypeRefillsCalculateOn()
+        public void RateTypeRefillsCalculateOn()
         {
             var page = new PageClient().SignIn();
             page.Get("management/ClearingTax.aspx?id=ADD");
@@ -209,10 +209,10 @@ namespace BackOffice.Tests
 
         #endregion
 
-        #region C3 duty rates, C4 insurance commission
+        #region Duty rates, insurance commission
 
         [Fact]
-        public void C3_ListsFiltersExportsAndDeletesDutyRates()
+        public void ListsFiltersExportsAndDeletesDutyRates()
         {
             Db.Execute("delete from Trans_IntDutyRates where IntDutyRates_AssetID = 9502; delete from Master_Products where Products_ID = 9502");
             Db.Execute("insert into Master_Products values (9502, 'F duty scrip', 'FDS')");
@@ -235,7 +235,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void C4_ListsPayableSetupOfPickedInsurer()
+        public void ListsPayableSetupOfPickedInsurer()
         {
             Db.Execute("delete from Config_InsCommissionPayable where InsCommPay_InsurerID = 'RP00000902'");
             Db.Execute("insert into Config_InsCommissionPayable (InsCommPay_CompanyID, InsCommPay_InsurerID, InsCommPay_Scheme, InsCommPay_PolicyYear, "
@@ -251,10 +251,10 @@ namespace BackOffice.Tests
 
         #endregion
 
-        #region K look-ups and selection list
+        #region Look-ups and selection list
 
         [Fact]
-        public void K_GroupHrchyCHLookupOfClearingTax()
+        public void GroupHrchyCHLookupOfClearingTax()
         {
             Db.Execute("delete from Master_ChargeGroup where ChargeGroup_Code = 'FGRP'");
             Db.Execute("insert into Master_ChargeGroup values ('FGRP', 'F charge group', '2')");
@@ -267,7 +267,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void K_GetAllGroupLookupOfInsuranceSetup()
+        public void GetAllGroupLookupOfInsuranceSetup()
         {
             Db.Execute("delete from Tbl_master_Contact where cnt_internalId in ('RP00000902', 'CL00000902')");
             Db.Execute("insert into Tbl_master_Contact (cnt_id, cnt_internalId, cnt_firstName, cnt_lastName, cnt_contactType) "
@@ -281,7 +281,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void K_ClearingTaxCallServerEchoesSelectedScrips()
+        public void ClearingTaxCallServerEchoesSelectedScrips()
         {
             var page = new PageClient().SignIn();
             page.Get("management/ClearingTax.aspx?id=ADD");

@@ -6,8 +6,8 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    /// <summary>T3-T8: the upload pages and the pull of trades from a linked company-segment.</summary>
-    public class EUploadTests
+    /// <summary>The upload pages and the pull of trades from a linked company-segment.</summary>
+    public class UploadTests
     {
         static PageClient Upload(string page, string field, string name, string text)
         {
@@ -26,7 +26,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T3_MarexTradesAreImported_ExceptAfterExpiry()
+        public void MarexTradesAreImported_ExceptAfterExpiry()
         {
             Db.Execute("delete from trans_ExchangeTrades where ExchangeTrades_CustomerUCC = 'TE3UCC'");
             Db.Execute("delete from Tbl_master_Contact where cnt_internalId = 'CLT0000003'");
@@ -40,7 +40,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T4_EpiFileIsImported()
+        public void EpiFileIsImported()
         {
             Db.Execute("delete from Trans_EarlyPayIn where EarlyPayIn_UCC = 'TE4UCC'");
             var page = Upload("frm_ImportEPI.aspx", "MarketStatsSelectFile", "e4.csv", "2026904,D,TE4UCC,E4SYM,25\n");
@@ -49,14 +49,14 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T4_EmptyEpiFileIsRefused()
+        public void EmptyEpiFileIsRefused()
         {
             var page = Upload("frm_ImportEPI.aspx", "MarketStatsSelectFile", "e4empty.csv", "");
             Assert.Contains("alert('Selected File Cannot Be Blank!')", page.Html);
         }
 
         [Fact]
-        public void T5_InpxClosingRates_StoredAndMissingProductsShown()
+        public void InpxClosingRates_StoredAndMissingProductsShown()
         {
             Product("E5SYM");
             var page = Upload("frm_INPXClosingRates.aspx", "OFDSelectFile", "e5.csv", "11-12-2026,E5SYM,250.75\n11-12-2026,E5MISSING,10\n");
@@ -68,7 +68,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T6_KgiClosingRatesAreStored()
+        public void KgiClosingRatesAreStored()
         {
             Product("E6SYM");
             var page = Upload("frm_KGIClosingRates.aspx", "OFDSelectFile", "e6.csv", "11-12-2026,E6SYM,42\n");
@@ -78,7 +78,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T7_NMassMarginsAreImported()
+        public void NMassMarginsAreImported()
         {
             Product("E7SYM");
             var page = Upload("management_frm_ImportNMassMargin.aspx", "OFDSelectFile", "e7.csv", "11-12-2026,E7SYM,12.5,3.5,16\n11-12-2026,E7MISSING,1,1,2\n");
@@ -97,7 +97,7 @@ namespace BackOffice.Tests
         [InlineData("frm_KGIClosingRates.aspx", "OFDSelectFile", "11-12-2026,E6SYM,x42\n", null)]
         [InlineData("management_frm_ImportNMassMargin.aspx", "OFDSelectFile", "11-12-2026,E7SYM,x12.5,3.5,16\n", null)]
         [InlineData("Tradesiframe.aspx", "OFDSelectFile", "T1,P1,x10,10,06/07/2026,U1,B,N1\n", "2")]
-        public void T1_T7_FailedImportIsReportedAndLeavesNoCopy(string page, string field, string text, string format)
+        public void FailedImportIsReportedAndLeavesNoCopy(string page, string field, string text, string format)
         {
             string webFolder = Path.Combine(AppContext.BaseDirectory, "../../../../src/ExportFiles/Upload");
             int copies = Directory.GetFiles(webFolder).Length + Directory.GetFiles("/tmp/backoffice/sqlfiles").Length;
@@ -110,7 +110,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T8_PullPageWithoutSessionSignsOff()
+        public void PullPageWithoutSessionSignsOff()
         {
             var page = new PageClient();
             page.Get("management/frmPullOtherMarketTrades.aspx");
@@ -119,7 +119,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T8_ClientTradesArePulledFromTheLinkedSegment_UpToTheLicenceExpiry()
+        public void ClientTradesArePulledFromTheLinkedSegment_UpToTheLicenceExpiry()
         {
             Db.Execute("delete from trans_ExchangeTrades where ExchangeTrades_CustomerID = 'CLT0000008'");
             Db.Execute("delete from CONFIG_TRADECODELINK where TradeCodeLink_CustomerId = 'CLT0000008'");

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    public class JExportFilesTests
+    public class ExportFilesTests
     {
         /// <summary>Signs in as a user of the NSE F&amp;O segment (exch_internalId 3) who may open every page.</summary>
         static PageClient SignInFo()
@@ -22,7 +22,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void E1_PositionFileOfClientsChosenInTheSelectionList()
+        public void PositionFileOfClientsChosenInTheSelectionList()
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ1000001', 'Ravi', 'JRK01', 1) on conflict do nothing");
             Db.Execute("delete from Trans_FOTrades where FOTrades_CustomerID = 'CLJ1000001'");
@@ -46,7 +46,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void E1_GroupWithoutOpenPositionsGivesNoRecord()
+        public void GroupWithoutOpenPositionsGivesNoRecord()
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_branchId) values ('CLJ1000002', 'Sita', 1) on conflict do nothing");
             var group = Db.Scalar("insert into tbl_master_groupmaster (gpm_code, gpm_description, gpm_Type) values ('JG1', 'J Family', 'Family') returning gpm_id");
@@ -59,7 +59,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void E2_CustomFileOfNetPositions()
+        public void CustomFileOfNetPositions()
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ2000001', 'Anil', 'JAN01', 1) on conflict do nothing");
             Db.Execute("delete from Trans_FOTrades where FOTrades_CustomerID = 'CLJ2000001'");
@@ -84,7 +84,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void E2_FieldWithoutValueKeepsItsPlace()
+        public void FieldWithoutValueKeepsItsPlace()
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_ucc, cnt_branchId) values ('CLJ2000002', 'Asha', 'JAS02', 1) on conflict do nothing");
             Db.Execute("delete from Trans_FOTrades where FOTrades_CustomerID = 'CLJ2000002'");
@@ -98,7 +98,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void E3_ShortageFileIsBuiltDownloadedAndCanceled()
+        public void ShortageFileIsBuiltDownloadedAndCanceled()
         {
             Db.Execute("delete from Trans_Exportfiles where ExportFiles_Type = 'ShortageReporting' and ExportFiles_Name like '%15062026%'");
             Db.Execute("delete from Trans_ClientDeliveries where ClientDeliveries_CustomerID = 'CLJ3000001'");

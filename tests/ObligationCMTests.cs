@@ -7,14 +7,14 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    /// <summary>O1: the cash-market obligation statement (bills) of the current BSE-CM settlement.</summary>
-    public class GObligationCMTests
+    /// <summary>The cash-market obligation statement (bills) of the current BSE-CM settlement.</summary>
+    public class ObligationCMTests
     {
         const string Url = "management/ObligationStatementCM.aspx";
 
         // A user of branch 801 whose clients are Anita (two scrips) and Bharat (one buy), who traded in the
         // current settlement, and Chitra, who did not; a user of branch 802 (no clients), and one of branch 801 on NSE-FO.
-        static GObligationCMTests()
+        static ObligationCMTests()
         {
             Db.Execute("delete from trans_ExchangeTrades where ExchangeTrades_CustomerID like 'CLG%'; delete from Tbl_master_Contact where cnt_internalId like 'CLG%';"
                 + "delete from tbl_master_email where eml_cntId like 'CLG%'; delete from Master_Products where Products_ID in (8801, 8802);"
@@ -58,7 +58,7 @@ namespace BackOffice.Tests
             .Where(f => File.GetLastWriteTimeUtc(f) >= since && File.ReadAllText(f).Contains(to)).ToArray();
 
         [Fact]
-        public void O1_ScreenShowsTheFirstClientsBill()
+        public void ScreenShowsTheFirstClientsBill()
         {
             var page = Open();
             Post(page, "btnScreen");
@@ -74,7 +74,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_NavigationStepsThroughTheClients()
+        public void NavigationStepsThroughTheClients()
         {
             var page = Open();
             Post(page, "btnScreen");
@@ -89,7 +89,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_PrintGivesOnePdfOfAllClients()
+        public void PrintGivesOnePdfOfAllClients()
         {
             var page = Open();
             Post(page, "btnPrint", output: "rbPrint");
@@ -101,7 +101,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_EmailButtonMailsEachClientsBill()
+        public void EmailButtonMailsEachClientsBill()
         {
             var since = DateTime.UtcNow;
             var page = Open();
@@ -112,7 +112,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_EmailLinkMailsTheListedBillsAndKeepsTheShownOne()
+        public void EmailLinkMailsTheListedBillsAndKeepsTheShownOne()
         {
             var page = Open();
             Post(page, "btnScreen");
@@ -127,7 +127,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_LedgerOpensOneClientsBill()
+        public void LedgerOpensOneClientsBill()
         {
             var sett = (string)Db.Scalar("select Settlements_Number || '-' || Settlements_TypeSuffix from Master_Settlements where Settlements_ExchangeSegmentID = 4"
                 + " and Settlements_StartDateTime <= now() order by Settlements_StartDateTime desc limit 1");
@@ -140,7 +140,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_AnotherUsersShowLeavesTheListedClientsAlone()
+        public void AnotherUsersShowLeavesTheListedClientsAlone()
         {
             var page = Open();
             Post(page, "btnScreen");
@@ -157,7 +157,7 @@ namespace BackOffice.Tests
             + "&Compid=COR0000001&ClientID=CLG0000001";
 
         [Fact]
-        public void O1_LedgerRefusesTheBillOfAClientOfAnotherBranch()
+        public void LedgerRefusesTheBillOfAClientOfAnotherBranch()
         {
             var page = new PageClient().SignIn("gobl2", "gobl812");
             page.Get(LedgerUrl());
@@ -166,7 +166,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_LedgerJudgesTheSebiFeeOnTheLedgersSegment()
+        public void LedgerJudgesTheSebiFeeOnTheLedgersSegment()
         {
             var page = new PageClient().SignIn("gobl3", "gobl813");    // signed in on NSE-FO, which charges no SEBI fee
             page.Get(LedgerUrl());
@@ -175,7 +175,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_ClientWithoutTradesGivesNoRecord()
+        public void ClientWithoutTradesGivesNoRecord()
         {
             var page = Open();
             Post(page, "btnScreen", "CLG0000003");
@@ -186,7 +186,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O1_ClientLookupAnswersTheTypeAhead()
+        public void ClientLookupAnswersTheTypeAhead()
         {
             var page = Open();
             Assert.Contains("src=\"../js/lookup.js\"", page.Html);

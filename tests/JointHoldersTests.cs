@@ -2,10 +2,10 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    public class R3JointHoldersTests
+    public class JointHoldersTests
     {
         [Fact]
-        public void R3_ShowsSecondAndThirdHolders()
+        public void ShowsSecondAndThirdHolders()
         {
             Db.Execute("delete from Master_NsdlClients where NsdlClients_BenAccountID = 'IN30001190000001'");
             Db.Execute("insert into Master_NsdlClients (NsdlClients_BenAccountID, NsdlClients_BenSecondHolderName, NsdlClients_SecondHolderPAN, "

@@ -4,10 +4,10 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    public class LClientRecordsTests
+    public class ClientRecordsTests
     {
         [Fact]
-        public void R1_SecondHolderIsSavedIntoTheDraft()
+        public void SecondHolderIsSavedIntoTheDraft()
         {
             var page = new PageClient().SignIn();
             page.Get("OfflineClientDraft.aspx");
@@ -22,7 +22,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void R2_NomineeIsSavedIntoTheDraft()
+        public void NomineeIsSavedIntoTheDraft()
         {
             var page = new PageClient().SignIn();
             page.Get("OfflineClientDraft.aspx");
@@ -40,7 +40,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void R4_PledgedStocksAreShownExportedEditedAndDeleted()
+        public void PledgedStocksAreShownExportedEditedAndDeleted()
         {
             Db.Execute("insert into tbl_master_contact (cnt_internalId, cnt_firstName, cnt_lastName, cnt_branchId) values ('CLL4000001', 'Kiran', 'Shah', 1) on conflict do nothing");
             Db.Execute("delete from Trans_PledgedStocks where PledgedStocks_CustomerID = 'CLL4000001'");
@@ -69,7 +69,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void R4_PostbackWithoutRightIsRefused()
+        public void PostbackWithoutRightIsRefused()
         {
             Db.Execute("delete from tbl_trans_access where acc_userid = 923; delete from tbl_master_user where user_id = 923");
             Db.Execute("insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_branchId, user_lastCompany, user_lastSegement) "

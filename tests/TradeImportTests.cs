@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    public class DTradeImportTests
+    public class TradeImportTests
     {
         // Own rows of a test (tag): a BSE-CM settlement on the day, client CLD<tag> (UCC D<tag>U), scrip D<tag>P and
         // terminal D<tag>T of the demo company; then signs in and opens the page.
@@ -43,7 +43,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T1_UploadShowsSummaryAndStoresTrades()
+        public void UploadShowsSummaryAndStoresTrades()
         {
             var page = Open("A", "2026-07-06");
             Upload(page, "A", "06/07/2026");
@@ -58,7 +58,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T1_LockedOrExpiredTradeDateIsRefused()
+        public void LockedOrExpiredTradeDateIsRefused()
         {
             Db.Execute("insert into Master_Settlements (Settlements_ExchangeSegmentID, Settlements_Number, Settlements_TypeSuffix, "
                 + "Settlements_StartDateTime, Settlements_EndDateTime, Settlements_IsLocked) values (4, 'DLOCK', 'D', '2020-01-10', '2020-01-10', 'Y')");
@@ -73,7 +73,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T2_NoThenYesFillsMissingProductsFromScripTxt()
+        public void NoThenYesFillsMissingProductsFromScripTxt()
         {
             var page = Open("Y", "2026-07-07");
             File.WriteAllText("/tmp/backoffice/sqlfiles/scrip.txt", "500325,RELIANCE,Reliance Industries Ltd\nDYQ,NEWCO,New Company Ltd\n");
@@ -87,7 +87,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T2_TradesWithoutClientAreAssignedOrRemoved()
+        public void TradesWithoutClientAreAssignedOrRemoved()
         {
             var page = Open("C", "2026-07-08");
             Upload(page, "C", "08/07/2026");
@@ -102,7 +102,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void T2_TradesOfUnknownTerminalsAreDeleted()
+        public void TradesOfUnknownTerminalsAreDeleted()
         {
             var page = Open("T", "2026-07-09");
             Upload(page, "T", "09/07/2026");

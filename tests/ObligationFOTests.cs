@@ -5,8 +5,8 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    /// <summary>O2: the F&amp;O obligation statement of a user signed in on NSE-FO, from its own client's trades.</summary>
-    public class HObligationFOTests
+    /// <summary>The F&amp;O obligation statement of a user signed in on NSE-FO, from its own client's trades.</summary>
+    public class ObligationFOTests
     {
         /// <summary>
         /// User n on NSE-FO (seg 9) in its own branch n, employee contact EMHn, client CLHn of that branch in group
@@ -54,7 +54,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_ShowGivesPdfOfTheStatement()
+        public void ShowGivesPdfOfTheStatement()
         {
             var page = Open(951);
             Db.Execute("insert into Master_HeaderFooter (HeaderFooter_ID, HeaderFooter_Type, HeaderFooter_Text) values (951, 'H', 'Header H951') on conflict do nothing");
@@ -66,7 +66,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_ExcelGivesXlsOfTheStatement()
+        public void ExcelGivesXlsOfTheStatement()
         {
             var page = Open(952);
             page.PostBack(Form(952, "fmt", "rbExcel"), button: "btnExcel");
@@ -76,7 +76,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_NoTradesGivesNoRecord()
+        public void NoTradesGivesNoRecord()
         {
             var page = Open(953);
             page.PostBack(Form(953, "dtfor", "16-11-2025"), button: "btnprint");
@@ -84,7 +84,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_MailPerClient()
+        public void MailPerClient()
         {
             var page = Open(954);
             page.PostBack(Form(954, "ddloptionformail", "0"), button: "btnSendEmail");
@@ -93,7 +93,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_MailedStatementCarriesTheOpenPositionTotals()
+        public void MailedStatementCarriesTheOpenPositionTotals()
         {
             var page = Open(959);
             page.PostBack(Form(959, "ddloptionformail", "0"), button: "btnSendEmail");
@@ -105,7 +105,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_MailPerGroup()
+        public void MailPerGroup()
         {
             var page = Open(955);
             page.PostBack(Form(955, "ddlGroup", "1"), button: "btnhide");
@@ -115,7 +115,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_MailPerBranch()
+        public void MailPerBranch()
         {
             var page = Open(956);
             page.PostBack(Form(956, "bra", "rdbranchSelected", "HiddenField_Branch", "956", "ddloptionformail", "1"), button: "btnSendEmail");
@@ -124,7 +124,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_MailToEmployee()
+        public void MailToEmployee()
         {
             var page = Open(957);
             page.PostBack(Form(957, "HiddenField_emmail", "EMH957", "ddloptionformail", "2"), button: "btnSendEmail");
@@ -133,7 +133,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O2_SelectionListGoesThroughTheCallback()
+        public void SelectionListGoesThroughTheCallback()
         {
             var page = new PageClient().SignIn();
             page.Get("Reports/ObligationStatementFO_Int.aspx");

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BackOffice.Tests
 {
-    public class IPayoutTests
+    public class PayoutTests
     {
         const string PagePath = "management/GeneratePayout_CM.aspx";
 
@@ -53,7 +53,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O3_ShowListsPayoutsLessUnsettledObligations()
+        public void ShowListsPayoutsLessUnsettledObligations()
         {
             Client("CLI0000101", "Asha Payee", 6000);
             Settlement("2026801", "I", "2026-04-14", "2026-04-16");
@@ -66,7 +66,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O3_RecalculateAddsTheEditedAmounts()
+        public void RecalculateAddsTheEditedAmounts()
         {
             Client("CLI0000102", "Recalc A", 3000);
             Client("CLI0000103", "Recalc B", 2000);
@@ -79,7 +79,7 @@ namespace BackOffice.Tests
         [Theory]
         [InlineData("D", "Ledger/Balance", "2500.00")]
         [InlineData("S", "Net Pay", "2,500.00")]
-        public void O3_ExportWritesExcel(string kind, string column, string amount)
+        public void ExportWritesExcel(string kind, string column, string amount)
         {
             Client("CLI0000104", "Export Client", 2500);
             var page = Show("15-04-2026", "'CLI0000104'");
@@ -92,7 +92,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O3_GenerateVouchersPaysTheSelectedClients()
+        public void GenerateVouchersPaysTheSelectedClients()
         {
             Client("CLI0000105", "Voucher Client", 4000);
             Db.Execute("delete from Trans_CashBankVouchers where CashBank_SubAccountID = 'CLI0000105'");
@@ -105,7 +105,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O3_RunningRoutineBlocksThePayout()
+        public void RunningRoutineBlocksThePayout()
         {
             Client("CLI0000106", "Blocked Client", 1000);
             Db.Execute("insert into Trans_CurrentActivity values (3, 'Bill generation test', 'COR0000001', 1, 2, '2026-04-15 10:00')");
@@ -123,7 +123,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O3_MissingBillBlocksThePayout()
+        public void MissingBillBlocksThePayout()
         {
             Client("CLI0000107", "Unbilled Client", 1000);
             Settlement("2026802", "I", "2026-05-11", "2026-05-12");
@@ -143,7 +143,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O3_SettlementLookupOfAGridRow()
+        public void SettlementLookupOfAGridRow()
         {
             Client("CLI0000108", "Lookup Client", 1000);
             Settlement("2026990", "W", "2027-01-05", "2027-01-06");
@@ -156,7 +156,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public void O3_ClientListGoesThroughTheCallback()
+        public void ClientListGoesThroughTheCallback()
         {
             var page = new PageClient().SignIn();
             page.Get(PagePath);
