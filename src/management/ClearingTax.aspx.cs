@@ -19,7 +19,6 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
     string data;
     string ar2;
     string ar1;
-    string e1;
     string[,] r1;
     string Clients;
     string Script;
@@ -53,7 +52,6 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
             //Called Ajax Controls============
             txtGroup.Attributes.Add("onkeyup", "CallAjax(this,'GroupHrchyCH',event)");
             //for hiding of diferent security groups managemnt
-            e1 = Session["userlastsegment"].ToString();
             if (Session["userlastsegment"].ToString() == "3")
             {
                 txtGroup.Enabled = false;
@@ -572,7 +570,6 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
     }
     void ShowForm()
     {
-        string ss = Request.QueryString["id"].ToString();
         if (Request.QueryString["id"].Contains("ADD"))
         {
             ddlcmpname.Value = Session["LastCompany"].ToString();

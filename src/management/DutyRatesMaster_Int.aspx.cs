@@ -115,8 +115,6 @@ public partial class Management_DutyRatesMaster_Int : System.Web.UI.Page, System
         if (e.RowType != DevExpress.Web.ASPxGridView.GridViewRowType.Data)
             return;
 
-        int visibleIndex = ((ASPxGridViewRowEventArgs)e).VisibleIndex;
-
         string IntDutyRates_ID = e.GetValue("IntDutyRates_ID").ToString();
 
         e.Row.Cells[6].Style.Add("cursor", "hand");

@@ -61,17 +61,11 @@ public partial class management_Frm_INMXTRADES : System.Web.UI.Page
             }
             path = Server.MapPath((ConfigurationManager.AppSettings["SaveCSV"].ToString()) + filename);
             OFDSelectFile.PostedFile.SaveAs(path);
-            FileInfo FFIXCSV = new FileInfo(path);
             UploadPath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], filename);
-            FFIXCSV = new FileInfo(path);
             File.Copy(path, UploadPath, true);
             if (OFDSelectFile.HasFile)
             {
-                ClsSQLCSV sqlcsv = new ClsSQLCSV();
-
-                DBEngine oDBEngine = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
                 string OutPut;
-                DataSet dataset = new DataSet();
 
                 if (Session["userid"] != null)
                 {

@@ -37,7 +37,6 @@ public partial class Management_ShortageReportingToNSE : System.Web.UI.Page
     }
     protected void BindGrid()
     {
-        dtFetch = new DataTable();
         dtFetch = oGenericMethod.GetDataTable("Select ExportFiles_ID,Exportfiles_Segment,ExportFiles_Type,ExportFiles_Name,"
                                      + "ExportFiles_BatchNumber,ExportFiles_Path,"
                                      + "(Select Ltrim(Rtrim(User_Name))+'[ '+Ltrim(Rtrim(User_LoginId))+' ]' from tbl_master_user "
@@ -69,7 +68,6 @@ public partial class Management_ShortageReportingToNSE : System.Web.UI.Page
         try
         {
             DataSet dsFetch = new DataSet();
-            dsFetch = new DataSet();
             oGenericStoreProcedure = new GenericStoreProcedure();
             String ProcDName = "Export_ShortageReportingToNSE";
             String[] Data ={
@@ -158,7 +156,6 @@ public partial class Management_ShortageReportingToNSE : System.Web.UI.Page
     }
     protected void btnHideExport_Click(object sender, EventArgs e)
     {
-        dsFetch = new DataSet();
         dsFetch = (DataSet)Session["dsFetch"];
         if (!oGenericMethod.isObjNull("DS", dsFetch, 1) && dsFetch.Tables.Count == 2)
         {

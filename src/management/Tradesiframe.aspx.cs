@@ -14,8 +14,6 @@ using ExportCSV.Classes;
 public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
     public string[] InputName = new string[20], InputType = new string[20], InputValue = new string[20];
-    System.IO.FileInfo FFIXCSV;
-    System.IO.FileInfo scriptxt;
     private string path = "";
     private String[] arrobj = new String[2];
     private String[] farr = new String[2];
@@ -53,13 +51,11 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
 
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
@@ -212,21 +208,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "1")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -278,7 +268,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "  Successfully Uploaded !!" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "  Successfully Uploaded !!" + "<br>";
                     ShowSummary(dt);
                 }
 
@@ -299,21 +289,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "2")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -367,7 +351,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -386,21 +370,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "16")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -454,7 +432,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -473,21 +451,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "9")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -541,7 +513,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -559,21 +531,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "10")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -627,7 +593,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -646,21 +612,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "7")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -714,7 +674,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -733,21 +693,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "12")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -801,7 +755,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -819,21 +773,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "8")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -887,7 +835,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -905,21 +853,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
         if (this.ddlFileList.SelectedValue == "3")
         {
 
-            string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-            string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            System.IO.FileInfo FICSV = new FileInfo(UploadPath);
             string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-            FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
             System.IO.File.Copy(UploadPath, path, true);
-            ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-            DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -973,7 +915,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
                 }
                 else
                 {
-                    importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                    importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                     Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                     ShowSummary(dt);
                 }
@@ -992,21 +934,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
     
     
-        string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-        string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-        string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+        string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
         UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
-        System.IO.FileInfo FICSV = new FileInfo(UploadPath);
         string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-        FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
         System.IO.File.Copy(UploadPath, path, true);
-        ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-        DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -1060,7 +996,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                 Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                 ShowSummary(dt);
             }
@@ -1080,21 +1016,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
     
     
-        string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-        string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-        string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+        string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
         UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
-        System.IO.FileInfo FICSV = new FileInfo(UploadPath);
         string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-        FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
         System.IO.File.Copy(UploadPath, path, true);
-        ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-        DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -1148,7 +1078,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                 Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                 ShowSummary(dt);
             }
@@ -1167,21 +1097,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
 
 
-        string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-        string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-        string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+        string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
         UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
-        System.IO.FileInfo FICSV = new FileInfo(UploadPath);
         string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-        FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
         System.IO.File.Copy(UploadPath, path, true);
-        ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-        DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -1235,7 +1159,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                 Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                 ShowSummary(dt);
             }
@@ -1249,21 +1173,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     }
     public void BSEMemberNOWImport()
     {
-        string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-        string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-        string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+        string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
         UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
-        System.IO.FileInfo FICSV = new FileInfo(UploadPath);
         string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-        FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
         System.IO.File.Copy(UploadPath, path, true);
-        ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-        DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -1317,7 +1235,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                 Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                 ShowSummary(dt);
             }
@@ -1331,21 +1249,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     }
     public void BSEMemberBESTImport()
     {
-        string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-        string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-        string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+        string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
         UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
-        System.IO.FileInfo FICSV = new FileInfo(UploadPath);
         string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-        FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
         System.IO.File.Copy(UploadPath, path, true);
-        ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-        DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -1399,7 +1311,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                 Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                 ShowSummary(dt);
             }
@@ -1412,21 +1324,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     }
     public void BSEMemberMOSLImport()
     {
-        string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-        string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-        string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+        string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
         UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
-        System.IO.FileInfo FICSV = new FileInfo(UploadPath);
         string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-        FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
         System.IO.File.Copy(UploadPath, path, true);
-        ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-        DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -1480,7 +1386,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                 Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                 ShowSummary(dt);
             }
@@ -1494,21 +1400,15 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     }
     public void BSEMemberAuctionOfferor()
     {
-        string fileext = System.IO.Path.GetExtension(OFDSelectFile.FileName);
-        string fileNameandpath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-        string ddd = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+        string fileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
         UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + SaveName);
         OFDSelectFile.PostedFile.SaveAs(UploadPath);
-        System.IO.FileInfo FICSV = new FileInfo(UploadPath);
         string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], SaveName);
-        FFIXCSV = new FileInfo(UploadPath);
 
 
 
 
         System.IO.File.Copy(UploadPath, path, true);
-        ExportCSV.Classes.ClsSQLCSV obj = new ExportCSV.Classes.ClsSQLCSV();
-        DBEngine oDB1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
 
@@ -1562,7 +1462,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                importstatus.Text = "File " + HttpUtility.HtmlEncode(ddd) + "Successfully Uploaded" + "<br>";
+                importstatus.Text = "File " + HttpUtility.HtmlEncode(fileName) + "Successfully Uploaded" + "<br>";
                 Session["ImportDetails"] = null; Session["ImportDetails"] = dt;
                 ShowSummary(dt);
             }
@@ -1725,7 +1625,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
     private bool IsValidFile(System.IO.FileInfo FICSV)
     {
-        string var = FICSV.FullName;
         if (FICSV.FullName.Length <= 0)
         {
             importstatus.Text = "No File Selected!";
@@ -1754,10 +1653,8 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
     }
     public void ImportBSEScrip()
     {
-        string cutpas = System.IO.Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "scrip.txt");
         string fileNameandpath = System.IO.Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "scrip.txt");
 
-        scriptxt = new FileInfo(fileNameandpath);
 
         ClearArray();
         InputName[0] = "Module";
@@ -1774,7 +1671,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
 
         dt1 = SQLProcedures.SelectProcedureArr("SP_SelectTradeProductBSE", InputName, InputType, InputValue);
 
-        StringBuilder pid = new StringBuilder();
         foreach (DataRow dr in dt1.Rows)
         {
             if (dr["exchangetrades_securityCode"] != DBNull.Value)
@@ -1783,7 +1679,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page, System.Web.Se
             }
         }
 
-        string fileNameandpath1 = System.IO.Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "scrip.txt");
     }
     public void BulkImportPID(string strtickercode)
     {

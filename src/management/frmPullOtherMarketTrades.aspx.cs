@@ -39,7 +39,7 @@ public partial class management_frmPullOtherMarketTrades : System.Web.UI.Page
 			DataTable dt = oDBEngine.GetDataTable("tbl_master_companyexchange", "exch_compID", "exch_internalid='" + cmbCompSeg.SelectedItem.Value.Replace("'", "''") + "'");
 			if (dt.Rows.Count > 0)
 			{
-				String a = dt.Rows[0]["exch_compID"].ToString();
+				String otherCompanyID = dt.Rows[0]["exch_compID"].ToString();
 				using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
 				{
 					con.Open();
@@ -55,7 +55,7 @@ public partial class management_frmPullOtherMarketTrades : System.Web.UI.Page
 					{ command.Parameters.AddWithValue("@TODATE", dtToDate.Value); }
 					else { command.Parameters.AddWithValue("@TODATE", ""); }
 					command.Parameters.AddWithValue("@FINYEAR", HttpContext.Current.Session["LastFinYear"]);
-					command.Parameters.AddWithValue("@OTHERCOMPANYID", a);
+					command.Parameters.AddWithValue("@OTHERCOMPANYID", otherCompanyID);
 					command.Parameters.AddWithValue("@OTHERSEGMENTID", cmbCompSeg.SelectedItem.Value);
 					command.Parameters.AddWithValue("@CREATUSER", Session["userid"].ToString());
 					command.ExecuteNonQuery();

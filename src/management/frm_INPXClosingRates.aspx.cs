@@ -61,13 +61,11 @@ public partial class management_frm_INPXClosingRates : System.Web.UI.Page
             string fileName = Guid.NewGuid().ToString("N") + ".csv";
             path = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + fileName);
             OFDSelectFile.PostedFile.SaveAs(path);
-            FileInfo objFile = new FileInfo(path);
 
             // The second copy keeps the same file name, and this path, not the web folder path, is
             // the one the procedure receives.
             destinationFilePath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], fileName);
 
-            FileInfo objFile1 = new FileInfo(path);
             string[] ProcParams = new string[3];
             File.Copy(path, destinationFilePath, true);
             if (OFDSelectFile.HasFile)

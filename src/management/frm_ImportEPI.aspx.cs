@@ -6,7 +6,6 @@ using System.Web.UI;
 
 public partial class management_frm_ImportEPI : System.Web.UI.Page
 {
-    FileInfo FIICXCSV;
     public string[] InputName = new string[20];
     public string[] InputType = new string[20];
     public string[] InputValue = new string[20];
@@ -59,19 +58,15 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
                 s = string.Empty;
                 time = string.Empty;
                 cannotParse = string.Empty;
-                TransctionDescription oTransctionDescription = new TransctionDescription();
 
                 FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
                 FileName = Guid.NewGuid().ToString("N") + ".csv";
                 hdfname.Value = FileName;
                 AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
                 MarketStatsSelectFile.PostedFile.SaveAs(AttachmntSavePath);
-                FileInfo FIM = new System.IO.FileInfo(AttachmntSavePath);
                 path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-                FIICXCSV = new System.IO.FileInfo(AttachmntSavePath);
                 System.IO.File.Copy(AttachmntSavePath, path, true);
                 ClearArray();
-                DBEngine dbengine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
                 InputName[0] = "COMPANY_ID";
                 InputName[1] = "SegmentId";
                 InputName[2] = "ModifyUser";
@@ -133,18 +128,14 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
             s = string.Empty;
             time = string.Empty;
             cannotParse = string.Empty;
-            TransctionDescription oTransctionDescription = new TransctionDescription();
             FileName = System.IO.Path.GetFileName(hdfname.Value);
             string AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             try
             {
                 MarketStatsSelectFile.PostedFile.SaveAs(AttachmntSavePath);
-                FileInfo FIM = new System.IO.FileInfo(AttachmntSavePath);
                 path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-                FIICXCSV = new System.IO.FileInfo(AttachmntSavePath);
                 System.IO.File.Copy(AttachmntSavePath, path, true);
                 ClearArray();
-                DBEngine dbengine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
                 InputName[0] = "COMPANY_ID";
                 InputName[1] = "SegmentId";
                 InputName[2] = "ModifyUser";

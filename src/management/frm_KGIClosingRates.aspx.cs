@@ -65,10 +65,8 @@ public partial class management_frm_KGIClosingRates : System.Web.UI.Page
 
             path = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + fileName);
             OFDSelectFile.PostedFile.SaveAs(path);
-            FileInfo objFile = new FileInfo(path);
             destinationFilePath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], fileName);
 
-            FileInfo objFile1 = new FileInfo(path);
             string[] ProcParams = new string[3];
 
             // The third argument lets the copy replace a file of the same name in the destination

@@ -42,9 +42,7 @@ public partial class management_frm_ImportNMassMargin : System.Web.UI.Page, IReq
             string FileName = Guid.NewGuid().ToString("N") + ".csv";
             fullFileName = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             OFDSelectFile.PostedFile.SaveAs(fullFileName);
-            System.IO.FileInfo file = new System.IO.FileInfo(fullFileName);
             sqlFileName = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-            System.IO.FileInfo copiedSQLfile = new System.IO.FileInfo(fullFileName);
             String[] strData = new String[4];
             File.Copy(fullFileName, sqlFileName, true);
             if (OFDSelectFile.HasFile)

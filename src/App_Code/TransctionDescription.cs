@@ -1,4 +1,0 @@
-/// <summary>frm_ImportEPI creates one and calls nothing on it.</summary>
-public class TransctionDescription
-{
-}
