@@ -29,9 +29,9 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
         GenericMethod gn = new GenericMethod();
         String filename = HttpContext.Current.Request.Url.ToString();
         oDBEngine.Call_CheckPageaccessebility(filename);
-        String[] test = new string[1];
-        gn.PageInitializer(GenericMethod.WhichCall.AppearanceForAll, test);
-        gn.PageInitializer(GenericMethod.WhichCall.AppearanceForPermission, test);
+        String[] PageAccessRights = new string[1];
+        gn.PageInitializer(GenericMethod.WhichCall.AppearanceForAll, PageAccessRights);
+        gn.PageInitializer(GenericMethod.WhichCall.AppearanceForPermission, PageAccessRights);
     }
 
     /// <summary>
@@ -273,7 +273,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         //bind Sqroffqty
                         if (sqroffqty != 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(sqroffqty)) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(sqroffqty) + "</td>";
                         }
                         else
                         {
@@ -282,15 +282,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<td colspan=4>&nbsp;</td>";
                         if (sqroffamt != 0)
                         {
-                            if (Convert.ToDecimal(sqroffamt) < 0)
+                            if (sqroffamt < 0)
                             {
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                                 html = html + "<td>&nbsp;</td>";
                             }
                             else
                             {
                                 html = html + "<td>&nbsp;</td>";
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                             }
                         }
                         else
@@ -306,7 +306,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         i++;
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
-                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
+                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sectrans)) + "</td>";
                         html = html + "<td>&nbsp;</td>";
                         html = html + "</tr>";
                     }
@@ -317,15 +317,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=3 align=\"left\">Delivery Obligation</td>";
                         if (dellevery != 0)
                         {
-                            if (Convert.ToDecimal(dellevery) < 0)
+                            if (dellevery < 0)
                             {
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(dellevery))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(dellevery)) + "</td>";
                                 html = html + "<td>&nbsp;</td>";
                             }
                             else
                             {
                                 html = html + "<td>&nbsp;</td>";
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(dellevery)) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(dellevery) + "</td>";
                             }
                         }
                         else
@@ -336,15 +336,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<td colspan=4>&nbsp;</td>";
                         if (delleveryamt != 0)
                         {
-                            if (Convert.ToDecimal(delleveryamt) < 0)
+                            if (delleveryamt < 0)
                             {
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                                 html = html + "<td>&nbsp;</td>";
                             }
                             else
                             {
                                 html = html + "<td>&nbsp;</td>";
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                             }
                         }
                         else
@@ -359,7 +359,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         i++;
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
-                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
+                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(seltrans)) + "</td>";
                         html = html + "<td>&nbsp;</td>";
                         html = html + "</tr>";
                     }
@@ -378,7 +378,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color:lavender;\"><td colspan=3 align=\"left\">Scrip Net</td>";
                         if (totalbuyqty != 0)
                         {
-                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalbuyqty))) + "</td>";
+                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalbuyqty)) + "</td>";
                             totalbuyqty = 0;
                         }
                         else
@@ -387,7 +387,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         }
                         if (totalsellqty != 0)
                         {
-                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalsellqty))) + "</td>";
+                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalsellqty)) + "</td>";
                             totalsellqty = 0;
                         }
                         else
@@ -400,13 +400,13 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         if (contractsum < 0)
                         {
 
-                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                            html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                         }
                         grandamt = grandamt + contractsum;
 
@@ -554,7 +554,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     //bind Sqroffqty
                     if (sqroffqty != 0)
                     {
-                        html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(sqroffqty)) + "</td>";
+                        html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(sqroffqty) + "</td>";
                     }
                     else
                     {
@@ -563,15 +563,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<td colspan=4>&nbsp;</td>";
                     if (sqroffamt != 0)
                     {
-                        if (Convert.ToDecimal(sqroffamt) < 0)
+                        if (sqroffamt < 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                         }
                     }
                     else
@@ -587,7 +587,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                 {
                     i++;
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
-                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
+                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sectrans)) + "</td>";
                     html = html + "<td>&nbsp;</td>";
                     html = html + "</tr>";
                 }
@@ -598,15 +598,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=3 align=\"left\">Delivery Obligation</td>";
                     if (dellevery != 0)
                     {
-                        if (Convert.ToDecimal(dellevery) < 0)
+                        if (dellevery < 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(dellevery))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(dellevery)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(dellevery)) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(dellevery) + "</td>";
                         }
                     }
                     else
@@ -617,15 +617,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<td colspan=4>&nbsp;</td>";
                     if (delleveryamt != 0)
                     {
-                        if (Convert.ToDecimal(delleveryamt) < 0)
+                        if (delleveryamt < 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                         }
                     }
                     else
@@ -640,7 +640,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                 {
                     i++;
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
-                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
+                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(seltrans)) + "</td>";
                     html = html + "<td>&nbsp;</td>";
                     html = html + "</tr>";
                 }
@@ -651,7 +651,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color:lavender;\"><td colspan=3 align=\"left\">Scrip Net</td>";
                     if (totalbuyqty != 0)
                     {
-                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalbuyqty))) + "</td>";
+                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalbuyqty)) + "</td>";
                         totalbuyqty = 0;
                     }
                     else
@@ -660,7 +660,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     }
                     if (totalsellqty != 0)
                     {
-                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalsellqty))) + "</td>";
+                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalsellqty)) + "</td>";
                         totalsellqty = 0;
                     }
                     else
@@ -673,13 +673,13 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     if (contractsum < 0)
                     {
 
-                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                         html = html + "<td>&nbsp;</td>";
                     }
                     else
                     {
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                        html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                     }
                     grandamt = grandamt + contractsum;
 
@@ -756,15 +756,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     }
                 }
             }
-            html = html + "<tr><td align=left style=\"width:30%;\">Total Charges :</td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(Convert.ToDecimal(charges))) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
+            html = html + "<tr><td align=left style=\"width:30%;\">Total Charges :</td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(charges)) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
             if (grandamt - charges < 0)
             {
 
-                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(Convert.ToDecimal(grandamt - charges))) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
+                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(grandamt - charges)) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
             }
             else
             {
-                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td style=\"width:10%;\"> &nbsp;</td><td align=\"right\" style=\"width:10%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(Convert.ToDecimal(grandamt - charges))) + "</td></tr>";
+                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td style=\"width:10%;\"> &nbsp;</td><td align=\"right\" style=\"width:10%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(grandamt - charges)) + "</td></tr>";
             }
             if (ds.Tables[2].Rows.Count > 0)
             {
@@ -1263,7 +1263,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         //bind Sqroffqty
                         if (sqroffqty != 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(sqroffqty)) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(sqroffqty) + "</td>";
                         }
                         else
                         {
@@ -1272,15 +1272,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<td colspan=4>&nbsp;</td>";
                         if (sqroffamt != 0)
                         {
-                            if (Convert.ToDecimal(sqroffamt) < 0)
+                            if (sqroffamt < 0)
                             {
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                                 html = html + "<td>&nbsp;</td>";
                             }
                             else
                             {
                                 html = html + "<td>&nbsp;</td>";
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                             }
                         }
                         else
@@ -1296,7 +1296,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         i++;
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
-                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
+                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sectrans)) + "</td>";
                         html = html + "<td>&nbsp;</td>";
                         html = html + "</tr>";
                     }
@@ -1307,15 +1307,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=3 align=\"left\">Delivery Obligation</td>";
                         if (dellevery != 0)
                         {
-                            if (Convert.ToDecimal(dellevery) < 0)
+                            if (dellevery < 0)
                             {
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(dellevery))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(dellevery)) + "</td>";
                                 html = html + "<td>&nbsp;</td>";
                             }
                             else
                             {
                                 html = html + "<td>&nbsp;</td>";
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(dellevery)) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(dellevery) + "</td>";
                             }
                         }
                         else
@@ -1326,15 +1326,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<td colspan=4>&nbsp;</td>";
                         if (delleveryamt != 0)
                         {
-                            if (Convert.ToDecimal(delleveryamt) < 0)
+                            if (delleveryamt < 0)
                             {
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                                 html = html + "<td>&nbsp;</td>";
                             }
                             else
                             {
                                 html = html + "<td>&nbsp;</td>";
-                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                                html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                             }
                         }
                         else
@@ -1349,7 +1349,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     {
                         i++;
                         html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
-                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
+                        html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(seltrans)) + "</td>";
                         html = html + "<td>&nbsp;</td>";
                         html = html + "</tr>";
                     }
@@ -1368,7 +1368,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         html = html + "<tr style=\"background-color:lavender;\"><td colspan=3 align=\"left\">Scrip Net</td>";
                         if (totalbuyqty != 0)
                         {
-                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalbuyqty))) + "</td>";
+                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalbuyqty)) + "</td>";
                             totalbuyqty = 0;
                         }
                         else
@@ -1377,7 +1377,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         }
                         if (totalsellqty != 0)
                         {
-                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalsellqty))) + "</td>";
+                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalsellqty)) + "</td>";
                             totalsellqty = 0;
                         }
                         else
@@ -1390,13 +1390,13 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                         if (contractsum < 0)
                         {
 
-                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                            html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                            html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                         }
                         grandamt = grandamt + contractsum;
 
@@ -1544,7 +1544,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     //bind Sqroffqty
                     if (sqroffqty != 0)
                     {
-                        html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(sqroffqty)) + "</td>";
+                        html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(sqroffqty) + "</td>";
                     }
                     else
                     {
@@ -1553,15 +1553,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<td colspan=4>&nbsp;</td>";
                     if (sqroffamt != 0)
                     {
-                        if (Convert.ToDecimal(sqroffamt) < 0)
+                        if (sqroffamt < 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sqroffamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sqroffamt)) + "</td>";
                         }
                     }
                     else
@@ -1577,7 +1577,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                 {
                     i++;
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Sqr-Off</td>";
-                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(sectrans))) + "</td>";
+                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(sectrans)) + "</td>";
                     html = html + "<td>&nbsp;</td>";
                     html = html + "</tr>";
                 }
@@ -1588,15 +1588,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=3 align=\"left\">Delivery Obligation</td>";
                     if (dellevery != 0)
                     {
-                        if (Convert.ToDecimal(dellevery) < 0)
+                        if (dellevery < 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(dellevery))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(dellevery)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Convert.ToDecimal(dellevery)) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(dellevery) + "</td>";
                         }
                     }
                     else
@@ -1607,15 +1607,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<td colspan=4>&nbsp;</td>";
                     if (delleveryamt != 0)
                     {
-                        if (Convert.ToDecimal(delleveryamt) < 0)
+                        if (delleveryamt < 0)
                         {
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                             html = html + "<td>&nbsp;</td>";
                         }
                         else
                         {
                             html = html + "<td>&nbsp;</td>";
-                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(delleveryamt))) + "</td>";
+                            html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(delleveryamt)) + "</td>";
                         }
                     }
                     else
@@ -1630,7 +1630,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                 {
                     i++;
                     html = html + "<tr style=\"background-color: " + GetRowColor(i) + " ;text-align:left\"><td colspan=9 align=\"left\">Sec. Trans. Tax On Delivery</td>";
-                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(seltrans))) + "</td>";
+                    html = html + "<td align=\"right\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(seltrans)) + "</td>";
                     html = html + "<td>&nbsp;</td>";
                     html = html + "</tr>";
                 }
@@ -1641,7 +1641,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     html = html + "<tr style=\"background-color:lavender;\"><td colspan=3 align=\"left\">Scrip Net</td>";
                     if (totalbuyqty != 0)
                     {
-                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalbuyqty))) + "</td>";
+                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalbuyqty)) + "</td>";
                         totalbuyqty = 0;
                     }
                     else
@@ -1650,7 +1650,7 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     }
                     if (totalsellqty != 0)
                     {
-                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(Convert.ToDecimal(totalsellqty))) + "</td>";
+                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvalueWithounDecimalPlaceOriginalSign(Math.Abs(totalsellqty)) + "</td>";
                         totalsellqty = 0;
                     }
                     else
@@ -1663,13 +1663,13 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     if (contractsum < 0)
                     {
 
-                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                        html = html + "<td align=\"right\" style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                         html = html + "<td>&nbsp;</td>";
                     }
                     else
                     {
                         html = html + "<td>&nbsp;</td>";
-                        html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(Convert.ToDecimal(contractsum))) + "</td>";
+                        html = html + "<td align=\"right\"  style=\"color:maroon;\">" + oconverter.getFormattedvaluewithoriginalsign(Math.Abs(contractsum)) + "</td>";
                     }
                     grandamt = grandamt + contractsum;
 
@@ -1746,15 +1746,15 @@ public partial class management_ObligationStatementCM : System.Web.UI.Page, Syst
                     }
                 }
             }
-            html = html + "<tr><td align=left style=\"width:30%;\">Total Charges :</td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(Convert.ToDecimal(charges))) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
+            html = html + "<tr><td align=left style=\"width:30%;\">Total Charges :</td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(charges)) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
             if (grandamt - charges < 0)
             {
 
-                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(Convert.ToDecimal(grandamt - charges))) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
+                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td align=\"right\" style=\"width:13%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(grandamt - charges)) + "</td><td style=\"width:7%;\"> &nbsp;</td></tr>";
             }
             else
             {
-                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td style=\"width:10%;\"> &nbsp;</td><td align=\"right\" style=\"width:10%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(Convert.ToDecimal(grandamt - charges))) + "</td></tr>";
+                html = html + "<tr><td align=left style=\"width:30%;\"><u>Gross Bill Amount :</u></td><td style=\"width:10%;\"> &nbsp;</td><td align=\"right\" style=\"width:10%;\">" + oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Math.Abs(grandamt - charges)) + "</td></tr>";
             }
             if (ds.Tables[2].Rows.Count > 0)
             {
