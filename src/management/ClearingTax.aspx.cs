@@ -46,8 +46,8 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
             ddlRateType.SelectedIndex = 0;
             dtFrom.EditFormatString = objConverter.GetDateFormat("Date");
             dtTo.EditFormatString = objConverter.GetDateFormat("Date");
-            dtFrom.Value = Convert.ToDateTime(DateTime.Today);
-            dtTo.Value = Convert.ToDateTime(DateTime.Today);
+            dtFrom.Value = DateTime.Today;
+            dtTo.Value = DateTime.Today;
             ShowForm();
             //Called Ajax Controls============
             txtGroup.Attributes.Add("onkeyup", "CallAjax(this,'GroupHrchyCH',event)");
@@ -227,8 +227,8 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
         {
             try
             {
-                string un = "";
-                if (un != "checked")
+                string duplicateCheck = "";
+                if (duplicateCheck != "checked")
                 {
                     ddlsegment.Enabled = true;
                     string strConn = ConfigurationSettings.AppSettings["DBConnectionDefault"];
@@ -272,7 +272,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                         {
                             cmd.Parameters.AddWithValue("@ClearingFee_ProductID", "0");
                         }
-                        else if (Convert.ToString(TxtProduct_hidden.Text).Trim() != "")
+                        else if (TxtProduct_hidden.Text.Trim() != "")
                         {
                             cmd.Parameters.AddWithValue("@ClearingFee_ProductID", TxtProduct_hidden.Text);
                         }
@@ -369,14 +369,14 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
         {
             try
             {
-                string un = "";
+                string duplicateCheck = "";
 
                 string Productid = "";
                 if (radScripAll.Checked == true)
                 {
                     Productid="0";
                 }
-                else if (Convert.ToString(TxtProduct_hidden.Text).Trim() != "")
+                else if (TxtProduct_hidden.Text.Trim() != "")
                 {
                     Productid = TxtProduct_hidden.Text;
                 }
@@ -413,7 +413,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     {
                         if (dd.Rows[vv]["ClearingFee_DateFrom"].ToString() == Convert.ToString(dtFrom.Value).ToString())
                         {
-                            un = "checked";
+                            duplicateCheck = "checked";
                             Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript21", "<script>ALERT('');</script>");
                             if (ddlRateType.SelectedItem.Value.ToString() == "2")
                             {
@@ -429,7 +429,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                         }
                 }
 
-                if (un != "checked")
+                if (duplicateCheck != "checked")
                 {
                     ddlsegment.Enabled = true;
                     createdate = oDBEngine.GetDate().ToString();
@@ -473,7 +473,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                         {
                             cmd.Parameters.AddWithValue("@ClearingFee_ProductID", "0");
                         }
-                        else if (Convert.ToString(TxtProduct_hidden.Text).Trim() != "")
+                        else if (TxtProduct_hidden.Text.Trim() != "")
                         {
                             cmd.Parameters.AddWithValue("@ClearingFee_ProductID", TxtProduct_hidden.Text);
                         }
@@ -619,7 +619,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                 }
 
                 TxtNarration.Text = resulrset[0, 3];
-                if (Convert.ToString(resulrset[0, 4]).Trim() != "")
+                if (resulrset[0, 4].Trim() != "")
                 {
                     GetMainAccount(resulrset[0, 4].ToString().Trim());
                 }
@@ -628,7 +628,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     TxtMainAccount.Text = "";
                     TxtMainAccount_hidden.Text = "";
                 }
-                if (Convert.ToString(resulrset[0, 5]).Trim() != "")
+                if (resulrset[0, 5].Trim() != "")
                 {
                     GetSubAccount(resulrset[0, 5].ToString().Trim());
                 }
@@ -639,7 +639,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                 }
 
                 ddlProductType.SelectedValue = resulrset[0, 6];
-                if (Convert.ToString(resulrset[0, 7]) != "0")
+                if (resulrset[0, 7] != "0")
                 {
                     radScripSelected.Checked = true;
                     GetProduct(resulrset[0, 7].ToString().Trim());
@@ -651,9 +651,9 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     TxtProduct_hidden.Text = "";
                     Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript21", "<script>Scrip('a');</script>");
                 }
-                if (Convert.ToString(resulrset[0, 8]).Trim() != "0")
+                if (resulrset[0, 8].Trim() != "0")
                 {
-                    GetExchange(Convert.ToString(resulrset[0, 8]).Trim());
+                    GetExchange(resulrset[0, 8].Trim());
                 }
                 else
                 {
@@ -678,7 +678,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                 DdlroundPattern.SelectedValue = resulrset[0, 15].ToString();
                 TxtMinAmount.Text = resulrset[0, 16].ToString();
                 TxtMaxAmount.Text = resulrset[0, 17].ToString();
-                if (Convert.ToString(resulrset[0, 18]).Trim() != "0")
+                if (resulrset[0, 18].Trim() != "0")
                 {
                     GetCurrency(resulrset[0, 18].ToString().Trim());
                 }
@@ -727,7 +727,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                 }
 
                 TxtNarration.Text = resulrset[0,3];
-                if (Convert.ToString(resulrset[0, 4]).Trim() != "")
+                if (resulrset[0, 4].Trim() != "")
                 {
                     GetMainAccount(resulrset[0, 4].ToString().Trim());
                 }
@@ -736,7 +736,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     TxtMainAccount.Text = "";
                     TxtMainAccount_hidden.Text = "";
                 }
-                if (Convert.ToString(resulrset[0, 5]).Trim() != "")
+                if (resulrset[0, 5].Trim() != "")
                 {
                     GetSubAccount(resulrset[0, 5].ToString().Trim());
                 }
@@ -746,7 +746,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     TxtSubAccount_hidden.Text = "";
                 }
                 ddlProductType.SelectedValue = resulrset[0, 6];
-                if (Convert.ToString(resulrset[0, 7]) != "0")
+                if (resulrset[0, 7] != "0")
                 {
                     radScripSelected.Checked = true;
                     GetProduct(resulrset[0, 7].ToString().Trim());
@@ -758,9 +758,9 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                     TxtProduct_hidden.Text = "";
                     Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript21", "<script>Scrip('a');</script>");
                 }
-                if (Convert.ToString(resulrset[0, 8]).Trim() != "0")
+                if (resulrset[0, 8].Trim() != "0")
                 {
-                    GetExchange(Convert.ToString(resulrset[0, 8]).Trim());
+                    GetExchange(resulrset[0, 8].Trim());
                 }
                 else
                 {
@@ -785,7 +785,7 @@ public partial class management_ClearingTax : System.Web.UI.Page, System.Web.UI.
                 DdlroundPattern.SelectedValue = resulrset[0, 15].ToString();
                 TxtMinAmount.Text = resulrset[0, 16].ToString();
                 TxtMaxAmount.Text = resulrset[0, 17].ToString();
-                if (Convert.ToString(resulrset[0, 18]).Trim() != "0")
+                if (resulrset[0, 18].Trim() != "0")
                 {
                     GetCurrency(resulrset[0, 18].ToString().Trim());
                 }
