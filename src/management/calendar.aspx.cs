@@ -14,11 +14,11 @@ using System.Web.SessionState;
 public partial class management_calendar : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
     int ID;
-    string createdate,createuser,lastmodifyuser,modifydate,ar1,ar2,segid;
-    string[] arrobj = new string[3];
-    string a1,a2;
-    string[] a3 = new string[] { };
-    string d1,strlock;
+    string createdate,createuser,lastmodifyuser,modifydate,addsegment,ar2,segid;
+    string[] typeparts = new string[3];
+    string settlementtype,suffixtext;
+    string[] suffixparts = new string[] { };
+    string insertresult,strlock;
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -89,9 +89,9 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             string[] segadd = Request.QueryString["id"].ToString().Split('/');
 
             ar2 = segadd[segadd.Length - 2];
-            ar1 = segadd[segadd.Length - 1];
+            addsegment = segadd[segadd.Length - 1];
             Session["KeyVal"] = 0;
-            if (ar1 == "7" || ar1 == "31")
+            if (addsegment == "7" || addsegment == "31")
             {
                 string[,] strType = new string[20, 2];
                 strType[0, 0] = "Normal Auction[A]";
@@ -136,7 +136,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
                 strType[19, 1] = "Normal Rolling(T+0) [5]";
                 oDBEngine.AddDataToDropDownListToAspx(strType, ddltype, false);
             }
-            else if (ar1 == "18")
+            else if (addsegment == "18")
             {
                 string[,] strType = new string[13, 2];
                 strType[0, 0] = "Normal Rolling Auction[D]";
@@ -167,7 +167,7 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
                 strType[12, 1] = "Trade For Trade(T+1) [N]";
                 oDBEngine.AddDataToDropDownListToAspx(strType, ddltype, false);
             }
-            else if (ar1 == "26")
+            else if (addsegment == "26")
             {
                 string[,] strType = new string[5, 2];
                 strType[0, 0] = "Normal Rolling [A]";
@@ -560,8 +560,8 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
     protected void btnSub_Click(object sender, EventArgs e)
     {
         string fin = cmbFinYear.SelectedItem.Value.ToString().Replace("'", "''");
-        string[] findd = fin.Split('-');
-        string Code = findd[0].ToString() + "001";
+        string[] finparts = fin.Split('-');
+        string Code = finparts[0].ToString() + "001";
         DataTable dtyr = oDBEngine.GetDataTable("master_FinYear", "FinYear_StartDate,FinYear_EndDate", " FinYear_Code='" + fin + "'");
         DataTable dtset = oDBEngine.GetDataTable("Master_Settlements", "*", "Settlements_ExchangeSegmentID='" + Session["ExchangeSegmentID"].ToString() + "'" + "  and Settlements_FinYear='" + fin + "'");
         if (dtset.Rows.Count == 0)
@@ -597,10 +597,10 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
         }
         if (int.Parse(HttpContext.Current.Session["KeyVal"].ToString()) != 0)
         {
-            arrobj = ddltype.SelectedItem.Text.ToString().Split('[');
-            a1 = arrobj[0];
-            a2 = arrobj[1];
-            a3 = a2.ToString().Split(']');
+            typeparts = ddltype.SelectedItem.Text.ToString().Split('[');
+            settlementtype = typeparts[0];
+            suffixtext = typeparts[1];
+            suffixparts = suffixtext.ToString().Split(']');
             if (chklock.Checked)
             {
                 strlock = "Y";
@@ -626,8 +626,8 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
             {
                 segid = "2";
             }
-            string typeName = arrobj[0].Replace("'", "''");
-            string typeSuffix = a3[0].Replace("'", "''");
+            string typeName = typeparts[0].Replace("'", "''");
+            string typeSuffix = suffixparts[0].Replace("'", "''");
             string upQuery = "Settlements_ExchangeSegmentID='" + segid + "',Settlements_Type='" + typeName + "',Settlements_Number='" + txtnumber.Text.Replace("'", "''") + "',Settlements_TypeSuffix='" + typeSuffix + "',Settlements_StartDateTime='" + Dateedit.Value + "',Settlements_EndDateTime='" + Dateendedit.Value + "',Settlements_FundsPayin='" + Datepayinedit.Value + "',Settlements_FundsPayout='" + Datepayoutedit.Value + "',Settlements_DeliveryPayin='" + Datedelpayinedit.Value + "',Settlements_DeliveryPayout='" + Datedelpayoutedit.Value + "',Settlements_CustConfirmDate='" + Dateconfedit.Value + "',Settlements_LastModifyUser='" + lastmodifyuser + "',Settlements_LastModifyDateTime='" + modifydate + "',Settlements_IsLocked='" + strlock + "'";
             string[,] typenumber = oDBEngine.GetFieldValue("Master_Settlements", "Settlements_Number", "Settlements_ID !=" + int.Parse(HttpContext.Current.Session["KeyVal"].ToString()) + " and Settlements_TypeSuffix='" + typeSuffix + "'", 1);
             for (int k = 0; k < typenumber.Length; k++)
@@ -663,12 +663,12 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
 
                 cmd.Parameters.AddWithValue("@Settlements_ExchangeSegmentID", Session["ExchangeSegmentID"].ToString().Trim());
 
-                arrobj = ddltype.SelectedItem.Text.ToString().Split('[');
-                a1 = arrobj[0];
-                a2 = arrobj[1];
-                a3 = a2.ToString().Split(']');
-                cmd.Parameters.AddWithValue("@Settlements_Type", a1);
-                cmd.Parameters.AddWithValue("@Settlements_TypeSuffix", a3[0]);
+                typeparts = ddltype.SelectedItem.Text.ToString().Split('[');
+                settlementtype = typeparts[0];
+                suffixtext = typeparts[1];
+                suffixparts = suffixtext.ToString().Split(']');
+                cmd.Parameters.AddWithValue("@Settlements_Type", settlementtype);
+                cmd.Parameters.AddWithValue("@Settlements_TypeSuffix", suffixparts[0]);
 
                 if (Dateedit.Value != null)
                 {
@@ -743,18 +743,18 @@ public partial class management_calendar : System.Web.UI.Page, System.Web.Sessio
                 cmd.Parameters.Add(param);
 
                 cmd.ExecuteNonQuery();
-                d1 = param.Value.ToString();
+                insertresult = param.Value.ToString();
 
                 if (Request.QueryString["OpenSettlementForYear"] == null)
                 {
-                    if (d1 == "0")
+                    if (insertresult == "0")
                     {
                         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "msg", "<script>alert('Number And Type Combination Alredy Exists')</script>");
                     }
                 }
                 else
                 {
-                    if (d1 == "0")
+                    if (insertresult == "0")
                         {
                             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "msg", "<script>alert('Number And Type Combination Alredy Exists')</script>");
                         }
