@@ -473,8 +473,8 @@ public partial class management_GeneratePayout_CM : System.Web.UI.Page,System.We
             ddlBankName.DataBind();
             lblBankBalance.Text = ds.Tables[1].Rows[0][2].ToString().Trim();
             string hidden = ds.Tables[1].Rows[0][0].ToString().Trim();
-            string[] caseno = hidden.Split('~');
-            if (caseno[2].ToString().Trim() == "0")
+            string[] hiddenParts = hidden.Split('~');
+            if (hiddenParts[2].ToString().Trim() == "0")
             {
                 lblBankBalance.ForeColor = System.Drawing.Color.Red;
             }
@@ -508,16 +508,16 @@ public partial class management_GeneratePayout_CM : System.Web.UI.Page,System.We
         strHtml += "</tr>";
         int i1 = 0;
 
-        foreach (System.Data.DataRow TUFOdr in ds.Tables[0].Rows)
+        foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
         {
             i1++;
 
             strHtml = strHtml + "<tr style=\"background-color: " + GetRowColor(i1) + " ;text-align:center\">";
             for (int j = 0; j < ds.Tables[0].Columns.Count; j++)
             {
-                if (TUFOdr[j] != DBNull.Value)
+                if (dr[j] != DBNull.Value)
                 {
-                    strHtml = strHtml + "<td align=\"left\" style=\"font-size:smaller;\"  nowrap=nowrap; title=\"" + ds.Tables[0].Columns[j].ColumnName + "\">" + TUFOdr[j] + "</td>";
+                    strHtml = strHtml + "<td align=\"left\" style=\"font-size:smaller;\"  nowrap=nowrap; title=\"" + ds.Tables[0].Columns[j].ColumnName + "\">" + dr[j] + "</td>";
                 }
                 else
                 {
@@ -551,16 +551,16 @@ public partial class management_GeneratePayout_CM : System.Web.UI.Page,System.We
         strHtml += "</tr>";
         int i1 = 0;
 
-        foreach (System.Data.DataRow TUFOdr in ds.Tables[0].Rows)
+        foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
         {
             i1++;
 
             strHtml = strHtml + "<tr style=\"background-color: " + GetRowColor(i1) + " ;text-align:center\">";
             for (int j = 0; j < ds.Tables[0].Columns.Count; j++)
             {
-                if (TUFOdr[j] != DBNull.Value)
+                if (dr[j] != DBNull.Value)
                 {
-                    strHtml = strHtml + "<td align=\"left\" style=\"font-size:smaller;\"  nowrap=nowrap; title=\"" + ds.Tables[0].Columns[j].ColumnName + "\">" + TUFOdr[j] + "</td>";
+                    strHtml = strHtml + "<td align=\"left\" style=\"font-size:smaller;\"  nowrap=nowrap; title=\"" + ds.Tables[0].Columns[j].ColumnName + "\">" + dr[j] + "</td>";
                 }
                 else
                 {
@@ -761,7 +761,7 @@ public partial class management_GeneratePayout_CM : System.Web.UI.Page,System.We
         #endregion
         //separates the bank id from the dropdown value
         string hiddenBank = ddlBankName.SelectedItem.Value;
-        string[] TARAX = hiddenBank.Split('~');
+        string[] bankParts = hiddenBank.Split('~');
 
         foreach (GridViewRow grdr in grdPayout.Rows)
         {
@@ -803,7 +803,7 @@ public partial class management_GeneratePayout_CM : System.Web.UI.Page,System.We
                 dr[24] = DtFor.Value.ToString();
                 dr[25] = Session["usersegid"].ToString().Trim();
                 dr[26] = "1";
-                dr[27] = TARAX[0].ToString().Trim();
+                dr[27] = bankParts[0].ToString().Trim();
                 dr[28] = SettNo;
                 dr[29] = SettNoType;
                 dr[30] = txtLineNarration.Text;//txtLineNarration

@@ -165,8 +165,8 @@ public partial class management_PledgeEntry : System.Web.UI.Page, System.Web.Ses
             dr[0] = dtCompany.Rows[0][0].ToString();
             dtHeader.Rows.Add(dr);
             dr = dtHeader.NewRow();
-            String txtClient_Hidden = txtClient.Text.ToString().Trim();
-            dr[0] = "Pledged Portfolio Stocks For " + txtClient_Hidden;
+            String clientName = txtClient.Text.ToString().Trim();
+            dr[0] = "Pledged Portfolio Stocks For " + clientName;
             dtHeader.Rows.Add(dr);
             dr = dtHeader.NewRow();
             dtHeader.Rows.Add(dr);
