@@ -37,8 +37,8 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
         }
-        string fx = Page.ClientScript.GetCallbackEventReference(this, "arg", "ReceiveServerData", "context");
-        string callbackScript = "function CallServer(arg, context){ " + fx + ";}";
+        string cbReference = Page.ClientScript.GetCallbackEventReference(this, "arg", "ReceiveServerData", "context");
+        string callbackScript = "function CallServer(arg, context){ " + cbReference + ";}";
         Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "CallServer", callbackScript, true);
         if (!IsPostBack)
         {
@@ -52,8 +52,8 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
     #region Call Back
     void ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
     {
-        string strgint = eventArgument.ToString();
-        string[] split = strgint.Split('~');
+        string strArgument = eventArgument.ToString();
+        string[] split = strArgument.Split('~');
         string[] NewRelationShipID = split[1].Split(',');
         string strSubGroups = "";
         string strSubGroupsId = "";
@@ -458,7 +458,7 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
             finally
             {
                 if (con != null)
-                    ((IDisposable)con).Dispose();
+                    con.Dispose();
             }
         }
     }
@@ -767,12 +767,12 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
             ExportPathAttach = "ObligationCumMargin_" + Session["usersegid"] + "_" + Session["userid"] + "_" + Convert.ToString(Session["userid"]).Trim() + "_" + DateTime.Now.Ticks + ".pdf";
             ExportPath = TempPath + ExportPathAttach;
             String[,] cnt_id = oDBEngine.GetFieldValue("tbl_master_user", "user_contactid ", "user_id='" + Convert.ToString(Session["userid"]).Trim() + "'", 1);
-            String[,] email = oDBEngine.GetFieldValue("tbl_master_email", "eml_email,eml_cntId ", "isnull(eml_status,'Y')<>'N' and eml_cntId='" + SqlText(Convert.ToString(HiddenField_emmail.Value)) + "'", 2);
+            String[,] email = oDBEngine.GetFieldValue("tbl_master_email", "eml_email,eml_cntId ", "isnull(eml_status,'Y')<>'N' and eml_cntId='" + SqlText(HiddenField_emmail.Value) + "'", 2);
             if (email[0, 0] != "" && email[0, 0] != "n")
             {
 
-                String[,] userName = oDBEngine.GetFieldValue("tbl_master_Contact", "Ltrim(Rtrim(isnull(cnt_firstName,'')))+' '+Ltrim(Rtrim(isnull(cnt_middleName,'')))+' '+ Ltrim(Rtrim(isnull(cnt_lastName,''))) ", "Cnt_InternalID='" + Convert.ToString(cnt_id[0, 0]) + "'", 1);
-                CreateReport(string.Empty, (DataSet)this.ViewState["dataset"], ExportPath, ExportPathAttach, email[0, 0], Convert.ToString(cnt_id[0, 0]), userName[0, 0], Convert.ToString(cnt_id[0, 0]), EmailSubject);
+                String[,] userName = oDBEngine.GetFieldValue("tbl_master_Contact", "Ltrim(Rtrim(isnull(cnt_firstName,'')))+' '+Ltrim(Rtrim(isnull(cnt_middleName,'')))+' '+ Ltrim(Rtrim(isnull(cnt_lastName,''))) ", "Cnt_InternalID='" + cnt_id[0, 0] + "'", 1);
+                CreateReport(string.Empty, (DataSet)this.ViewState["dataset"], ExportPath, ExportPathAttach, email[0, 0], cnt_id[0, 0], userName[0, 0], cnt_id[0, 0], EmailSubject);
             }
         }
         else if (ddloptionformail.SelectedValue == "0")
@@ -882,8 +882,6 @@ public partial class ObligationStatementFO_Int : System.Web.UI.Page,ICallbackEve
         crystalReport.Subreports["CurrencyConversion"].SetDataSource(ds.Tables[1]);
         crystalReport.Subreports["OpenPosition"].SetDataSource(ds.Tables[2]);
         crystalReport.Subreports["OpenPositionTotal"].SetDataSource(ds.Tables[3]);
-
-        zipfilName = PDFPath + fileName + ".zip";
 
         DataRow[] foundRow = null;
         if (WhichFilter == string.Empty)

@@ -178,7 +178,7 @@ public partial class management_customfiles : System.Web.UI.Page
             {
                 // Disposing flushes and closes the file before it is logged and sent.
                 if (sw1 != null)
-                    ((IDisposable)sw1).Dispose();
+                    sw1.Dispose();
             }
             string databaseConnectionString = ConfigurationSettings.AppSettings["DBConnectionDefault"];
             SqlConnection conn = new SqlConnection(databaseConnectionString);
