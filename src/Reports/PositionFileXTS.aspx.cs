@@ -47,8 +47,7 @@ public partial class Reports_PositionFileXTS : System.Web.UI.Page, System.Web.UI
     void ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
     {
         string s = eventArgument.ToString();
-        string a = s;
-        string[] values = a.Split('~');
+        string[] values = s.Split('~');
         string[] values1 = values[1].Split(',');
         String strdata = "";
         String strval = "";
@@ -58,35 +57,35 @@ public partial class Reports_PositionFileXTS : System.Web.UI.Page, System.Web.UI
             {
 
 
-                string[] valuesx = values1[i].Split(';');
+                string[] field = values1[i].Split(';');
 
                 if (strdata == "")
                 {
-                    strdata = valuesx[0];
-                    strval = valuesx[0] + ";" + valuesx[1];
+                    strdata = field[0];
+                    strval = field[0] + ";" + field[1];
                 }
                 else
                 {
-                    strdata = strdata + "," + valuesx[0];
-                    strval = strval + "," + valuesx[0] + ";" + valuesx[1];
+                    strdata = strdata + "," + field[0];
+                    strval = strval + "," + field[0] + ";" + field[1];
                 }
             }
             else
             {
-                string[] valuesxx = values1[i].Split(';');
-                string[] valuesxxx = valuesxx[0].Split('-');
+                string[] field = values1[i].Split(';');
+                string[] field1 = field[0].Split('-');
 
                 if (strdata == "")
                 {
 
-                    strdata = "'" + valuesxxx[0] + "'";
+                    strdata = "'" + field1[0] + "'";
 
-                    strval = "'" + valuesxxx[0] + "'" + ";" + valuesxx[1];
+                    strval = "'" + field1[0] + "'" + ";" + field[1];
                 }
                 else
                 {
-                    strdata = strdata + "," + "'" + valuesxxx[0] + "'";
-                    strval = strval + "," + "'" + valuesxxx[0] + "'" + ";" + valuesxx[1];
+                    strdata = strdata + "," + "'" + field1[0] + "'";
+                    strval = strval + "," + "'" + field1[0] + "'" + ";" + field[1];
                 }
 
             }

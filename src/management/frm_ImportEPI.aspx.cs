@@ -16,11 +16,7 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
     string FilePath = "";
     DBEngine oDBEngine = new DBEngine(string.Empty);
     string path = string.Empty;
-    string path1 = string.Empty;
     string FileName = string.Empty;
-    string s = string.Empty;
-    string time = string.Empty;
-    string cannotParse = string.Empty;
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
@@ -53,11 +49,7 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
             if (MarketStatsSelectFile.FileContent.Length != 0)
             {
                 path = string.Empty;
-                path1 = string.Empty;
                 FileName = string.Empty;
-                s = string.Empty;
-                time = string.Empty;
-                cannotParse = string.Empty;
 
                 FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
                 FileName = Guid.NewGuid().ToString("N") + ".csv";
@@ -123,11 +115,7 @@ public partial class management_frm_ImportEPI : System.Web.UI.Page
             }
             System.IO.File.Delete(filepath);
             path = string.Empty;
-            path1 = string.Empty;
             FileName = string.Empty;
-            s = string.Empty;
-            time = string.Empty;
-            cannotParse = string.Empty;
             FileName = System.IO.Path.GetFileName(hdfname.Value);
             string AttachmntSavePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             try
